@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
-using Veltelio.Util.Translation;
+using static Veltelio.Util.Translation;
 
 namespace Veltelio.Utils.Crypto
 {
