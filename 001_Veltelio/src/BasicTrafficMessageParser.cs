@@ -32,7 +32,7 @@ namespace Veltelio
         public virtual async Task ParseMessageAsync(ControllerClient controllerClient, ControllerMessage message, string strOperation, int iPos) 
         {
             // Scopes the message's operation id for everything logged while it is handled.
-            using (new OperationContext.DisposableOperationId(message.Header.OperationId))
+            using (new Util.OperationContext.DisposableOperationId(message.Header.OperationId))
             {
                 if (message.Type == ControllerMessageType.Raw)
                 {

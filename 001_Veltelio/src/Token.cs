@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 
 namespace Veltelio
 {
@@ -19,8 +22,34 @@ namespace Veltelio
 			ClientType = clientType;
 		}
 
+		public Token(string hostname, string username, Guid id, string secret, string site, string veltelioType)
+			: this(id, secret, veltelioType)
+		{
+			Hostname = hostname;
+			Username = username;
+			Site = site;
+		}
+
+		/// <summary>
+		/// The web service host, with a port where it has one; the API is at https://Hostname/api.
+		/// </summary>
+		public string Hostname { get; set; }
+		public string Username { get; set; }
+		public string Site { get; set; }
+
 		public Guid Id { get; set; }
 		public string Secret { get; set; }
 		public string ClientType { get; set; }
+
+		/// <summary>
+		/// The projects this token may reach, without their details.
+		/// </summary>
+		public async Task<List<Project>> GetProjectsAsync(string siteId)
+		{
+			using (var webClient = new WebClient(Hostname, logger: ProjectData.Logger))
+			{
+				return (await webClient.GetProjectsAsync(this, siteId)).ToList();
+			}
+		}
 	}
 }

@@ -62,7 +62,7 @@ namespace Veltelio
         /// Throws when EnableSensor or its State is null, because a null cannot be cast to the
         /// enum.
         /// </summary>
-        public LightSensorState EnableSensorStatus => (LightSensorState)EnableSensor?.State.Value;
+        public LightSensorState EnableSensorStatus => (LightSensorState)EnableSensor?.State;
 
         /// <summary>
         /// Any value other than 1 disables the sensor. The Changing flag is cleared here only on

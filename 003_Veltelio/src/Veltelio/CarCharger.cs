@@ -1,7 +1,6 @@
 using System;
 using System.Net.Sockets;
 using System.Threading.Tasks;
-using Veltelio.ControllerProtocol;
 
 namespace Veltelio
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using static Veltelio.UnityWebService.Client;
+using Veltelio.UnityWebService.Client;
 
 namespace Veltelio
 {

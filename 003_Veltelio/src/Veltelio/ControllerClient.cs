@@ -186,6 +186,23 @@ namespace Veltelio
             ConnectionAnnouncement?.Invoke(this, new ConnectionAnnouncementEventArgs(message));
         }
 
+        public class ConnectMessageEventArgs : EventArgs
+        {
+            public ConnectMessageEventArgs()
+            {
+                
+            }
+        }
+
+        public event ConnectMessageEventHandler ConnectMessage;
+
+        public delegate void ConnectMessageEventHandler(object sender, ConnectMessageEventArgs e);
+
+        public void OnConnectMessage()
+        {
+            ConnectMessage?.Invoke(this, new ConnectMessageEventArgs());
+        }
+
         public void OnHueResponseAnnouncement(ControllerMessage message)
         {
             HueResponseAnnouncement?.Invoke(this, new HueResponseEventArgs(message));

@@ -33,6 +33,11 @@ namespace Veltelio
       WriteMessage("DEBUG: " + message); 
     }
 
+    public void LogException(System.Exception ex, string message)
+    {
+      WriteMessage("ERROR: " + message + " " + ex);
+    }
+
     private void WriteMessage(string message)
     {
       System.Console.WriteLine(message);

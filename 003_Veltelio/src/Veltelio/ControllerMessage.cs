@@ -17,6 +17,17 @@ namespace Veltelio
 				Header = new ControllerMessageHeader(headers);
 		}
 
+		/// <summary>
+		/// The framing bytes of a message (SmuxControlBytes): Command starts the body, Normal the
+		/// header, and Echo ends the message.
+		/// </summary>
+		public static class ControllerMessageType
+		{
+			public const byte Command = SmuxControlBytes.MessageBegin;
+			public const byte Echo = SmuxControlBytes.MessageEnd;
+			public const byte Normal = SmuxControlBytes.HeaderBegin;
+		}
+
 		public bool isOut { get; set; }
 		public byte Type { get; set; }
 		public string Value { get; set; }
@@ -57,6 +68,21 @@ namespace Veltelio
 			return Value;
 		}
 
+	}
+
+	/// <summary>
+	/// The type of a received message whose body began with the MessageBegin byte, the only type
+	/// the parsers read.
+	/// </summary>
+	public static class ControllerMessageType
+	{
+		public const byte Raw = SmuxControlBytes.MessageBegin;
+		public const byte Incoming = SmuxControlBytes.MessageBegin;
+	}
+
+	public static class MessageType
+	{
+		public const byte Line = SmuxControlBytes.MessageBegin;
 	}
 
 	public class ControllerMessageHeader

@@ -13,19 +13,14 @@ namespace Veltelio {
 
   [System.Flags]
   public enum AlarmValidModeTypes {
+    Unknown = -2,
     AllModes = -1,
     Day = 0,
     Night = 1,
     Away = 2,
     Vacant = 3,
     Evening = 4,
-  }
-
-  [System.Flags]
-  public enum BlindsModusType {
-    Unknown = -1,
-    Open = 0,
-    Close = 1,
+    AlwaysInvalid = 5,
   }
 
   /// <summary>
@@ -37,6 +32,8 @@ namespace Veltelio {
     Received = 2,
     Disconnected = 4,
     Changing = 8,
+    Invalidated = 16,
+    NeedManuallyGet = 32,
   }
 
   /// <summary>
@@ -166,5 +163,192 @@ namespace Veltelio {
     Comfort = 1,
     Saving = 2,
     FrostProtection = 4,
+  }
+  public enum ActionType {
+    On = 0,
+  }
+
+  public enum AlarmSeverity {
+    Informative = 0,
+    Success = 1,
+    Low = 2,
+    Medium = 3,
+    High = 4,
+    Critical = 5,
+  }
+
+  /// <summary>
+  /// Set from the alarm function's name (AlarmUtils.GetAlarmTypeByFunctionName).
+  /// </summary>
+  public enum AlarmType {
+    Unknown = 0,
+    NormalAlarmState = 1,
+    PatientSignalAlarmState = 2,
+    PatientSignalAlarmPresent = 3,
+    PatientSignalAlarmNormal = 4,
+    PatientSignalAlarmEmergency = 5,
+    PatientSignalAlarmAssistance = 6,
+  }
+
+  public enum ApiFunctionType {
+    Unknown = 0,
+  }
+
+  public enum BinaryInputType {
+    Unknown = 0,
+  }
+
+  public enum BlindsState {
+    Unknown = -1,
+    Close = 0,
+    Open = 1,
+    Down = 2,
+    Up = 3,
+    Stop = 4,
+  }
+
+  public enum BlindsType {
+    Simple = 0,
+  }
+
+  public enum CarChargerType {
+    Unknown = -1,
+  }
+
+  public enum ChargeOnType {
+    Unknown = -1,
+  }
+
+  public enum ControllerClientDisconnectedReason {
+    Unknown = 0,
+  }
+
+  /// <summary>
+  /// Chosen by the MAC address prefix (ControllerFirmware.GetControllerTypeByMac).
+  /// </summary>
+  public enum ControllerType {
+    OTHER = 0,
+    X1 = 1,
+    RPI = 2,
+    SC1 = 3,
+  }
+
+  public enum EventResponibility {
+    Unknown = 0,
+  }
+
+  public enum GuiType {
+    Unknown = 0,
+  }
+
+  public enum HeatModusSettingStatus {
+    Unknown = -1,
+  }
+
+  public enum HeatingPumpCoolHeatType {
+    Unknown = -1,
+    Cool = 0,
+    Heat = 1,
+  }
+
+  public enum HeatingPumpFanType {
+    Unknown = -1,
+    Auto = 0,
+    Low = 1,
+    High = 2,
+  }
+
+  public enum HeatingPumpSceneType {
+    Unknown = -1,
+    Comfort = 0,
+    Saving = 1,
+    Off = 2,
+    SaveSetting = 3,
+  }
+
+  public enum HeatingPumpSettingsSceneType {
+    Comfort = 0,
+    Saving = 1,
+  }
+
+  public enum HueParseResult {
+    SomethingWrong = 0,
+    PressLinkButton = 1,
+    SuccessUserId = 2,
+    SuccessGroups = 3,
+    SuccessScenes = 4,
+  }
+
+  public enum LightModusSettingStatus {
+    Unknown = -1,
+  }
+
+  public enum ModusSettingType {
+    Unknown = 0,
+  }
+
+  public enum OnOffSwitchType {
+    Unknown = 0,
+  }
+
+  /// <summary>
+  /// The room state's value on the controller.
+  /// </summary>
+  public enum PanelState {
+    Unknown = 0,
+    Visit = 1,
+    DoNotDisturb = 2,
+    Cleaning = 3,
+    Contagion = 4,
+  }
+
+  public enum TemperatureSensorType {
+    Unknown = 0,
+    Inside = 1,
+  }
+
+  public enum UpdateStatus {
+    NotStarted = 0,
+    ControllerOnline = 1,
+    Error = 2,
+    FirmwareGracePeriodElapsed = 3,
+    RebuildingProject = 4,
+    Updated = 5,
+    UpdatingFirmware = 6,
+    UpdatingFirmwareFailure = 7,
+    UpdatingFirmwareSuccess = 8,
+  }
+
+  public enum UserSiteZoneType {
+    Unknown = 0,
+  }
+
+  public enum WeatherForecastSymbol {
+    Unknown = 0,
+  }
+
+  /// <summary>
+  /// Bits of the scheduler slot's day mask (the slot value shifted right by 20).
+  /// </summary>
+  [System.Flags]
+  public enum WeekDays {
+    Monday = 1,
+    Tuesday = 2,
+    Wednesday = 4,
+    Thursday = 8,
+    Friday = 16,
+    Saturday = 32,
+    Sunday = 64,
+  }
+
+  public enum ZoneSubType {
+    Unknown = 0,
+  }
+
+  public enum ZoneType {
+    Root = 0,
+    Area = 1,
+    Residence = 2,
+    SubZone = 3,
   }
 }

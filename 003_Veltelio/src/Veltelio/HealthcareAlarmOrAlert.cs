@@ -4,7 +4,8 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Timers;
 using System.Xml.Serialization;
-using Veltelio.UnityWebService;
+using Veltelio.UnityWebService.Client;
+using Client = Veltelio.UnityWebService.Client;
 using static System.String;
 
 namespace Veltelio

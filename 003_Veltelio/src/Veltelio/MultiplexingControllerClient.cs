@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Polly;
 using Veltelio.ControllerLogger;
-using Veltelio.Mapper;
-using Veltelio.StorageManagement;
 using Veltelio.UnityWebService.Client;
 using Veltelio.Util;
 

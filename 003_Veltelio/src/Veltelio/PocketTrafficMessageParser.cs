@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Veltelio.TelnetClient;
 using Veltelio.Util;
 using Veltelio.Util.OperationContext;
+using Veltelio.UnityWebService.Client;
 
 namespace Veltelio
 {

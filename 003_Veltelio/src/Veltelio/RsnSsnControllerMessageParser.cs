@@ -1,4 +1,3 @@
-using Veltelio.TelnetClient;
 using Veltelio.Util;
 using System;
 using System.Collections.Concurrent;

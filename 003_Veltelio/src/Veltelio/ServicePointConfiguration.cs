@@ -5,6 +5,7 @@ using System.Net.Http;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Authentication;
 using System.Net.Security;
+using System.Security.Cryptography;
 using System.Collections.Generic;
 using Veltelio.Util;
 

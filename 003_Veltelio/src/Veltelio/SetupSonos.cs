@@ -168,7 +168,7 @@ namespace Veltelio
         {
             string message = e.ControllerMessage.Value;
             var discoverableDeviceType = e.DiscoveredDeviceType;
-            if (discoverableDeviceType == DiscoverableDeviceType.SonosDiscovery)
+            if (discoverableDeviceType == DiscoveredDeviceType.Sonos)
             {
                 AddOrUpdate(message);
             }

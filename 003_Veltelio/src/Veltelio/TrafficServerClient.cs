@@ -7,10 +7,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Veltelio.ControllerLogger;
-using Veltelio.Moonshines;
 using Veltelio.UnityWebService.Client;
 using Veltelio.Util;
-using Veltelio.Util.Logging;
 using Veltelio.Util.OperationContext;
 
 namespace Veltelio
@@ -195,6 +193,147 @@ namespace Veltelio
 			// The cache is cleared so that the next read fetches events that include this one.
 			CachedEvents = null; // remove cache
 			EventReceived?.Invoke(this, new EventReceivedEventArgs(timestamp, subject, text));
+		}
+
+		public class ClientDeviceConfigModifiedEventArgs : BaseEventArgs
+		{
+			public ClientDeviceConfigModifiedEventArgs(string operationId = null) : base(operationId)
+			{
+			}
+		}
+
+		public class ZoneEventModifiedEventArgs : BaseEventArgs
+		{
+			public TrafficServerClientLib.TrafficServer.ZoneEventUpdate ZoneEventUpdate { get; protected set; }
+
+			public ZoneEventModifiedEventArgs(TrafficServerClientLib.TrafficServer.ZoneEventUpdate zoneEventUpdate, string operationId = null)
+				: base(operationId)
+			{
+				ZoneEventUpdate = zoneEventUpdate;
+			}
+		}
+
+		public class ZonePresenceModifiedEventArgs : BaseEventArgs
+		{
+			public TrafficServerClientLib.TrafficServer.ZonePresenceUpdate ZonePresenceUpdate { get; protected set; }
+
+			public ZonePresenceModifiedEventArgs(TrafficServerClientLib.TrafficServer.ZonePresenceUpdate zonePresenceUpdate, string operationId = null)
+				: base(operationId)
+			{
+				ZonePresenceUpdate = zonePresenceUpdate;
+			}
+		}
+
+		public class NewProjectModifiedEventArgs : BaseEventArgs
+		{
+			public Guid ProjectId { get; protected set; }
+			public DateTime NewTimestamp { get; protected set; }
+			public int DelayInSec { get; protected set; }
+
+			public NewProjectModifiedEventArgs(Guid projectId, DateTime newTimestamp, string operationId = null, int delayInSec = 0)
+				: base(operationId)
+			{
+				ProjectId = projectId;
+				DelayInSec = delayInSec;
+				NewTimestamp = newTimestamp;
+			}
+		}
+
+		public delegate void ClientDeviceConfigModifiedEventHandler(object sender, ClientDeviceConfigModifiedEventArgs e);
+
+		public delegate void NewProjectModifiedEventHandler(object sender, NewProjectModifiedEventArgs e);
+
+		public delegate void ZoneEventModifiedEventHandler(object sender, ZoneEventModifiedEventArgs e);
+
+		public delegate void ZonePresenceModifiedEventHandler(object sender, ZonePresenceModifiedEventArgs e);
+
+		public event ClientDeviceConfigModifiedEventHandler ClientDeviceConfigModified;
+
+		public virtual void OnClientDeviceConfigModified(string oprtationId) =>
+			ClientDeviceConfigModified?.Invoke(this, new ClientDeviceConfigModifiedEventArgs(oprtationId));
+
+		public event ZoneModifiedEventHandler ZoneModified;
+
+		public virtual void OnZoneModified(ControllerMessage message)
+		{
+			// Field 0 is the command word, then zone id, timestamp and change type. Upper-casing
+			// does not affect Guid parsing. A field that fails to parse keeps its default
+			// (Guid.Empty, DateTime.MinValue, 0), and the event is raised anyway.
+			string[] pars = message.Value.ToUpperInvariant().Split(' ');
+
+			var zoneId = Guid.Empty;
+			Guid.TryParse(pars[1], out zoneId);
+
+			DateTime.TryParse(pars[2], out var timeStamp);
+
+			int.TryParse(pars[3], out var changeType);
+
+			ZoneModified?.Invoke(this,
+				new ZoneModifiedEventArgs(zoneId, changeType, timeStamp, message.Header.OperationId));
+		}
+
+		public event ZoneEventModifiedEventHandler ZoneEventModified;
+
+		public virtual void OnZoneEventModified(ControllerMessage message)
+		{
+			// The payload is the second space-separated field: Base64 of UTF-8 JSON. If splitting,
+			// decoding or deserialising fails, handlers are still called with a null update.
+			TrafficServerClientLib.TrafficServer.ZoneEventUpdate zoneUpdate = null;
+
+			try
+			{
+				var pars = message.Value.Split(' ');
+				zoneUpdate = JsonConvert.DeserializeObject<TrafficServerClientLib.TrafficServer.ZoneEventUpdate>(Utils.Crypto.Crypt.Base64DecodeString(pars[1]));
+			}
+			catch
+			{
+			}
+
+			ZoneEventModified?.Invoke(this,
+				new ZoneEventModifiedEventArgs(zoneUpdate,
+					message.Header.OperationId));
+		}
+
+		public event ZonePresenceModifiedEventHandler ZonePresenceModified;
+
+		public virtual void OnZonePresenceModified(ControllerMessage message)
+		{
+			// Same format and null-on-failure rule as OnZoneEventModified.
+			TrafficServerClientLib.TrafficServer.ZonePresenceUpdate zoneUpdate = null;
+
+			try
+			{
+				var pars = message.Value.Split(' ');
+				zoneUpdate = JsonConvert.DeserializeObject<TrafficServerClientLib.TrafficServer.ZonePresenceUpdate>(Utils.Crypto.Crypt.Base64DecodeString(pars[1]));
+			}
+			catch
+			{
+			}
+
+			ZonePresenceModified?.Invoke(this,
+				new ZonePresenceModifiedEventArgs(zoneUpdate,
+					message.Header.OperationId));
+		}
+
+		public event NewProjectModifiedEventHandler NewProjectModified;
+
+		public virtual void OnProjectModified(ControllerMessage message)
+		{
+			string[] pars = message.Value.ToUpperInvariant().Split(' ');
+
+			// The event is raised only when both the project id and the timestamp parse.
+			if(Guid.TryParse(pars[1], out var projectId) && DateTime.TryParse(pars[2], out var newTimestamp))
+			{
+				// A string with a zone suffix parses as Local and is converted back to UTC here.
+				// One without a zone stays Unspecified and is passed on unchanged.
+				if(newTimestamp.Kind != DateTimeKind.Unspecified)
+				{
+					newTimestamp = newTimestamp.ToUniversalTime();
+				}
+
+				NewProjectModified?.Invoke(this,
+					new NewProjectModifiedEventArgs(projectId, newTimestamp, message.Header.OperationId));
+			}
 		}
 
 		protected override async Task ParseMessageAsync(ControllerMessage message)
@@ -421,7 +560,7 @@ namespace Veltelio
 					else if (value.StartsWith("RESTORED_FINISHED", StringComparison.Ordinal))
 					{
 						AsyncHelper.RunBackgroundTask(
-							() => ProjectData.Global.NewProfileAsync(message).ConfigureAwait(false));
+							() => ProjectData.Global.NewProfileAsync(message).ConfigureAwait(false), true);
 						return;
 					}
 					else if (value.StartsWith("CLIENT_DEVICE_CONFIG_MODIFIED", StringComparison.Ordinal))
@@ -477,9 +616,9 @@ namespace Veltelio
 							OnRpcReceived(guid, functionId, paramStr);
 						}
 					}
-					else if ( value.StartsWith( ControllerAction.NudgeEventChangedNotification.ToString().ToUpper(), StringComparison.Ordinal ) )
+					else if ( value.StartsWith( nameof(NudgeEventChangedNotification).ToString().ToUpper(), StringComparison.Ordinal ) )
 					{
-						OnEventReceived( DateTime.Now, ControllerAction.NudgeEventChangedNotification + " " + message.Header.OperationId, message.Value );
+						OnEventReceived( DateTime.Now, nameof(NudgeEventChangedNotification) + " " + message.Header.OperationId, message.Value );
 					}
 				}
 

@@ -1,6 +1,4 @@
-namespace TrafficServerClientLib.TrafficServer {
-    
-        public class UnityEnums {
+namespace Veltelio.UnityWebService.Client {
 
             [System.CodeDom.Compiler.GeneratedCodeAttribute("NJsonSchema", "13.15.10.0 (NJsonSchema v10.6.10.0 (Newtonsoft.Json v11.0.0.0))")]
             public enum AlarmStateCodes
@@ -93,56 +91,6 @@ namespace TrafficServerClientLib.TrafficServer {
                 SocialCareAlarmCallMiracle = 10018,
             }
             
-            /// <summary>
-            /// The client types.
-            /// </summary>
-            [System.CodeDom.Compiler.GeneratedCodeAttribute("NJsonSchema", "13.18.2.0 (NJsonSchema v10.8.0.0 (Newtonsoft.Json v11.0.0.0))")]
-            public enum ClientType
-            {
-                Unknown = 0,
-                Obsolete1 = 1,
-                HealthCare = 2,
-                Obsolete3 = 3,
-                AlarmBoardG1 = 4,
-                Obsolete5 = 5,
-                Obsolete6 = 6,
-                Obsolete7 = 7,
-                Obsolete8 = 8,
-                Obsolete9 = 9,
-                Obsolete10 = 10,
-                XSetup = 11,
-                Obsolete12 = 12,
-                Obsolete13 = 13,
-                AdminPortal = 14,
-                Obsolete15 = 15,
-                WelfarePortal = 16,
-                Obsolete17 = 17,
-                Spux = 18,
-                RuleEngine = 19,
-                Obsolete20 = 20,
-                Obsolete21 = 21,
-                Obsolete22 = 22,
-                Family = 23,
-                WallPanelG2 = 24,
-                HealthFacilityServer = 25,
-                AlarmBoardG2 = 26,
-                Obsolete27 = 27,
-                Obsolete28 = 28,
-                Obsolete29 = 29,
-                Obsolete30 = 30,
-                ActiveApp = 31,
-                VeltelioFix = 32,
-                ConnectedDevice = 33,
-                TouchV3 = 34,
-            }
-            
-            public enum EventProgressType {
-                
-                ZonePresence = 1,
-                
-                EventPresence = 2,
-            }
-
             public enum GuidType
             {
                 Invalid = 0,
@@ -206,6 +154,61 @@ namespace TrafficServerClientLib.TrafficServer {
                 Bus = 35,
 
                 ResidencePlusResource = 41
+            }
+}
+
+namespace TrafficServerClientLib.TrafficServer {
+    
+        public class UnityEnums {
+
+            /// <summary>
+            /// The client types.
+            /// </summary>
+            [System.CodeDom.Compiler.GeneratedCodeAttribute("NJsonSchema", "13.18.2.0 (NJsonSchema v10.8.0.0 (Newtonsoft.Json v11.0.0.0))")]
+            public enum ClientType
+            {
+                Unknown = 0,
+                Obsolete1 = 1,
+                HealthCare = 2,
+                Obsolete3 = 3,
+                AlarmBoardG1 = 4,
+                Obsolete5 = 5,
+                Obsolete6 = 6,
+                Obsolete7 = 7,
+                Obsolete8 = 8,
+                Obsolete9 = 9,
+                Obsolete10 = 10,
+                XSetup = 11,
+                Obsolete12 = 12,
+                Obsolete13 = 13,
+                AdminPortal = 14,
+                Obsolete15 = 15,
+                WelfarePortal = 16,
+                Obsolete17 = 17,
+                Spux = 18,
+                RuleEngine = 19,
+                Obsolete20 = 20,
+                Obsolete21 = 21,
+                Obsolete22 = 22,
+                Family = 23,
+                WallPanelG2 = 24,
+                HealthFacilityServer = 25,
+                AlarmBoardG2 = 26,
+                Obsolete27 = 27,
+                Obsolete28 = 28,
+                Obsolete29 = 29,
+                Obsolete30 = 30,
+                ActiveApp = 31,
+                VeltelioFix = 32,
+                ConnectedDevice = 33,
+                TouchV3 = 34,
+            }
+            
+            public enum EventProgressType {
+                
+                ZonePresence = 1,
+                
+                EventPresence = 2,
             }
     }  
 }

@@ -1,5 +1,5 @@
 using Veltelio.ControllerLogger;
-using ProjectData;
+using static Veltelio.ProjectData;
 using Veltelio.Util;
 using System;
 using System.Threading.Tasks;
@@ -64,6 +64,38 @@ namespace Veltelio.Commands
         public virtual void OnGetStatus(string message)
         {
             Task.Run(() => _client?.EchoAllCCAsync(message));
+        }
+
+        // The commands below concern the app itself; the library only logs them, and an app
+        // overrides the ones it acts on.
+        public virtual void OnUpdatePanelInfo()
+        {
+            _logger?.LogDebug("UpdatePanelInfo");
+        }
+
+        public virtual void OnUpdateZoneInfo()
+        {
+            _logger?.LogDebug("UpdateZoneInfo");
+        }
+
+        public virtual void OnQuitApp()
+        {
+            _logger?.LogDebug("QuitApp");
+        }
+
+        public virtual void OnDebugLog(bool isOn)
+        {
+            _logger?.LogDebug("DebugLog: " + isOn);
+        }
+
+        public virtual void OnShowMessage(string message)
+        {
+            _logger?.LogDebug("ShowMessage: " + message);
+        }
+
+        public virtual void OnUpdateSoftware(string url)
+        {
+            _logger?.LogDebug("UpdateSoftware: " + url);
         }
     }
 }

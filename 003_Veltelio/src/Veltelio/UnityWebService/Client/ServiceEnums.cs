@@ -3,6 +3,8 @@ namespace Veltelio.UnityWebService.Client {
   public enum Availability {
     Available = 0,
     Vacation = 1,
+    Present = 2,
+    Away = 3,
   }
 
   [System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "10.5.2.0 (Newtonsoft.Json v11.0.0.0)")]
