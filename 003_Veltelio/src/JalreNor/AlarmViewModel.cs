@@ -49,7 +49,7 @@ namespace JalreNor
             }
         }
 
-        public char Icon => Utils.GetIcons(Alarm.HealthcareAlarmTypeCode, null, null).Icon;
+        public char Icon => Utils.GetIcons(Alarm.HealthcareAlarmTypeCode, null, null, null).Icon;
 
         private Color _color;
 
@@ -173,7 +173,7 @@ namespace JalreNor
                 return AppResources.AllTime;
             }
 
-            var startDic = alarmValidMode?.GetAlarmValidTimeProperties();
+            var startDic = alarmValidMode?.GetAlarmValidTimeProperties(true);
             var endDic = alarmValidMode?.GetAlarmValidTimeProperties(false);
 
             var text = string.Empty;

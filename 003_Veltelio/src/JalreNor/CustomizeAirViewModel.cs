@@ -168,7 +168,7 @@ namespace JalreNor {
                     // If the modus or its airflow is missing, the status falls back to Undefined
                     // and the scene name in the prompt is empty. Saving happens only on a yes
                     // answer.
-                    UIUtils.GetYesNoDialog(string.Empty, string.Format(AppResources.SaveLightSceneConfirm, GetSceneNameByAirFlowModusType(AirFlowModus?.AirFlow?.Status ?? Veltelio.AirFlowModusType.Undefined)), () => {
+                    UIUtils.GetYesNoDialog(string.Empty, string.Format(AppResources.SaveLightSceneConfirm, GetSceneNameByAirFlowModusType(AirFlowModus?.AirFlow?.Status ?? Veltelio.AirFlowModusType.Unknown)), () => {
                         InvokeFunctionCommand.Execute(AirFlowModus?.SaveAction);
                     });
                 });

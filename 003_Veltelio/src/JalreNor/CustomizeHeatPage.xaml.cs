@@ -16,7 +16,7 @@ namespace JalreNor
             BindingContext = _customizeHeatViewModel = new CustomizeHeatViewModel();
         }
 
-        private void comboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void comboBox_SelectionChanged(object sender, Syncfusion.XForms.ComboBox.SelectionChangedEventArgs e)
         {
             // A negative index means nothing is selected, so there is no mode to send to the view
             // model.

@@ -329,6 +329,11 @@ namespace JalreNor
 			BackLog.SetDebugLogEnabled(IsDebugLogEnabled);
 		}
 
+		private void ProgressReporter_ProgressChanged(object sender, DownloadBytesProgress downloadBytesProgress)
+		{
+			DownloadPercentComplete = downloadBytesProgress.PercentComplete;
+		}
+
 		/// <summary>
 		/// Start subscriptions on events
 		/// </summary>

@@ -1,9 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using JalreNor.Model;
 using Syncfusion.SfBarcode.XForms.Pdf417;
-using JalreNor.ViewModels;
-using JalreNor.ViewModel;
 
 namespace JalreNor
 {

@@ -14,6 +14,20 @@ namespace JalreNor
         Stream GetAssetStream(string fileName);
     }
 
+    /// <summary>
+    /// Values as Android's battery status extra reports them, so the platform value casts directly.
+    /// </summary>
+    public enum BatteryStatus { Unknown = 1, Charging = 2, Discharging = 3, NotCharging = 4, Full = 5 };
+
+    public enum PowerSource { Unknown, Battery, Ac, Usb, Wireless };
+
+    public interface IBattery
+    {
+        int RemainingChargePercent { get; }
+        BatteryStatus Status { get; }
+        PowerSource PowerSource { get; }
+    }
+
     public interface IBaseUrl
     {
         string Get();

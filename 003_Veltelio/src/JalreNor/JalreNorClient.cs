@@ -7,16 +7,11 @@ using Newtonsoft.Json;
 using Veltelio;
 using System.Collections.Generic;
 using System.Linq;
-using Veltelio.ProjectData;
 using Polly;
-using Veltelio.Resources;
 using System.Collections;
-using Utils = JalreNor.Helpers.Utils;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using Application = Xamarin.Forms.Application;
-using Veltelio.WebSockets;
-using JalreNor.Helpers;
 using Veltelio.UnityWebService.Client;
 
 namespace JalreNor

@@ -1,4 +1,4 @@
-using JalreNor.Veltelio;
+using Veltelio;
 using System;
 using Xamarin.Forms;
 using System.Windows.Input;
@@ -204,6 +204,17 @@ namespace JalreNor
         #endregion
 
         #region ReadValues
+
+        /// <summary>
+        /// Shows the controller's level, except while the user drags and for 5 s after.
+        /// </summary>
+        private void Dimmer_Update(object sender, UpdateEventArgs e)
+        {
+            if (_isAllowDimmerUpdate)
+            {
+                SliderValue = Dimmer.Value ?? 0;
+            }
+        }
 
         public void Start()
         {

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Input;
 using Xamarin.Forms;
-using JalreNor.Veltelio;
+using Veltelio;
 
 namespace JalreNor
 {

@@ -1,4 +1,3 @@
-using JalreNor.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

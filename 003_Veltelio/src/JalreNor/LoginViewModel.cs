@@ -6,11 +6,11 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 
 using Veltelio;
-using Veltelio.Cache;
 using Veltelio.UnityWebService.Client;
 
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using DeviceInfo = Xamarin.Essentials.DeviceInfo;
 
 namespace JalreNor
 {

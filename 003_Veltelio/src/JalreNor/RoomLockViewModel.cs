@@ -3,7 +3,6 @@ using Veltelio;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Veltelio.UnityWebService.Client;
-using Veltelio.Cache;
 using Xamarin.Essentials;
 
 namespace JalreNor

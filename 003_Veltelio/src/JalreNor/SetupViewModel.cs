@@ -15,6 +15,7 @@ using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using DeviceInfo = Xamarin.Essentials.DeviceInfo;
 
 namespace JalreNor
 {

@@ -49,6 +49,8 @@ namespace JalreNor
         private const int smallWeightResolution = 600;
         private const int smallHeightResolution = 1024;
 
+        public static readonly Xamarin.Forms.Color RedColor;
+
         static UIUtils()
         {
             RedColor = (Xamarin.Forms.Color) Xamarin.Forms.Application.Current.Resources["AccentRedColor"];

@@ -1,0 +1,6 @@
+namespace JalreNor
+{
+    public class BoolToStringConverter : BoolToValueConverter<string>
+    {
+    }
+}

@@ -1,0 +1,157 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Veltelio;
+using Veltelio.UnityWebService.Client;
+
+namespace JalreNor
+{
+    /// <summary>
+    /// The panel's links to its controller: the local controller and the traffic server, joined in
+    /// one multiplexing client that a connection monitor watches. It finds the zone's controller
+    /// objects in the loaded project, and asks their state again whenever a link comes up, since
+    /// what is sent before a link is connected is dropped.
+    /// </summary>
+    public class ControllerClientManager : IConnectionStateDelegate
+    {
+        private readonly HashSet<ControllerObject> _subscribedObjects = new HashSet<ControllerObject>();
+        private readonly ConnectionStateMonitor _connectionStateMonitor;
+
+        public ControllerClientManager(string hostname)
+        {
+            var project = ProjectData.Global.Project;
+            var zoneId = AppData.Global.Login.ZoneId;
+            BackLog.AddBackLogInfo($"Connecting zone {zoneId} of project {project.Name} ({hostname})");
+
+            ZoneObjects = project.Zones.TryGetValue(zoneId, out var zone) ? zone.ControllerObjects.ToList() : new List<ControllerObject>();
+
+            var logger = new BackLog();
+            var trafficServerClient = new TrafficServerClient(project.Controller?.TrafficServerHostAddress, true, ClientType.WallPanelG2,
+                ProjectData.Global.Token, zoneId, logger);
+            Client = new MultiplexingControllerClient(ClientType.WallPanelG2, trafficServerClient, controllerLogger: logger);
+            Client.InitializePrimaryController();
+            _connectionStateMonitor = new ConnectionStateMonitor(Client, this);
+
+            ProjectData.Global.RehashingCompleted += OnRehashingCompleted;
+        }
+
+        public MultiplexingControllerClient Client { get; }
+
+        public List<ControllerObject> ZoneObjects { get; }
+
+        #region Zone objects
+
+        public List<Alarm> Alarms => ZoneObjects.OfType<Alarm>().Where(alarm => alarm.AlarmType == AlarmType.NormalAlarmState).ToList();
+
+        public Alarm PatientSignalAlarm => FindAlarm(AlarmType.PatientSignalAlarmState);
+
+        public Alarm PresentFunction => FindAlarm(AlarmType.PatientSignalAlarmPresent);
+
+        public Alarm NormalFunction => FindAlarm(AlarmType.PatientSignalAlarmNormal);
+
+        public Alarm EmergencyFunction => FindAlarm(AlarmType.PatientSignalAlarmEmergency);
+
+        public Alarm AssistanceFunction => FindAlarm(AlarmType.PatientSignalAlarmAssistance);
+
+        public RoomState RoomState => ZoneObjects.OfType<RoomState>().FirstOrDefault();
+
+        public RoomLightModus RoomLight => ZoneObjects.OfType<RoomLightModus>().FirstOrDefault();
+
+        public Blinds Blind => ZoneObjects.OfType<Blinds>().FirstOrDefault();
+
+        public AirFlowModus AirFlowModus => ZoneObjects.OfType<AirFlowModus>().FirstOrDefault();
+
+        public Thermostat Thermostat => ZoneObjects.OfType<Thermostat>().FirstOrDefault();
+
+        public ThermostatModusSettings ThermostatModusSettings => ZoneObjects.OfType<ThermostatModusSettings>().FirstOrDefault();
+
+        public IEnumerable<Dimmer> Dimmers => ZoneObjects.OfType<Dimmer>();
+
+        public IEnumerable<OnOffSwitch> OnOffSwitchs => ZoneObjects.OfType<OnOffSwitch>();
+
+        public DefaultSetting DefaultSetting => ZoneObjects.OfType<DefaultSetting>().FirstOrDefault();
+
+        private Alarm FindAlarm(AlarmType alarmType)
+        {
+            return ZoneObjects.OfType<Alarm>().FirstOrDefault(alarm => alarm.AlarmType == alarmType);
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Subscribes the objects now and after every reconnect; null entries are skipped.
+        /// </summary>
+        public Task SubscribeAsync(IEnumerable<ControllerObject> objects)
+        {
+            var added = objects.Where(controllerObject => controllerObject != null).ToList();
+            lock (_subscribedObjects)
+            {
+                _subscribedObjects.UnionWith(added);
+            }
+            return Client.RegisterAndSubscribeToObjectsAsync(added);
+        }
+
+        public void Unsubscribe()
+        {
+            ProjectData.Global.RehashingCompleted -= OnRehashingCompleted;
+            _connectionStateMonitor.Unsubscribe();
+            Client.UnsubscribeAll();
+            Client.Disconnect();
+        }
+
+        /// <summary>
+        /// The project or the panel's configuration changed: the app starts again from the splash
+        /// page, keeping the saved login.
+        /// </summary>
+        public void RehashingCompleted()
+        {
+            _ = App.CleanAppVars(false, true);
+        }
+
+        private void OnRehashingCompleted(object sender, ProjectModifiedEventArgs e)
+        {
+            RehashingCompleted();
+        }
+
+        #region IConnectionStateDelegate
+
+        public void OnConnected()
+        {
+            List<ControllerObject> objects;
+            lock (_subscribedObjects)
+            {
+                objects = _subscribedObjects.ToList();
+            }
+            Client.UnsubscribeAll();
+            _ = Client.RegisterAndSubscribeToObjectsAsync(objects);
+        }
+
+        public void OnInvalidToken()
+        {
+            _ = App.NavidateToLogin(true);
+        }
+
+        public void OnClientStateChanged()
+        {
+            BackLog.AddBackLogDebug("Controller links: " + Client.ConnectionLastState);
+        }
+
+        public void OnAppCommands(ControllerClient.AppCommandsEventArgs e)
+        {
+            BackLog.AddBackLogDebug("App command: " + e.ControllerMessage?.Value);
+        }
+
+        public void OnSendlog(ControllerClient.SendlogEventArgs e)
+        {
+            BackLog.AddBackLogDebug("Send log: " + e.ControllerMessage?.Value);
+        }
+
+        public Task OnCommandReceived(ControllerClient.CommandEventArgs e)
+        {
+            BackLog.AddBackLogDebug("Command: " + e.CommandType);
+            return Task.CompletedTask;
+        }
+
+        #endregion
+    }
+}
