@@ -22,6 +22,12 @@ namespace Veltelio
 	public class ControllerDiscovery
 	{
 		private static int _listenPort = 9777;
+
+		/// <summary>
+		/// Where "query_ctrl" is sent: the broadcast address on port 9777, unless a run points it
+		/// at one responder (the Site stand-in answers on 127.0.0.1:9778).
+		/// </summary>
+		public static IPEndPoint QueryEndPoint { get; set; } = new IPEndPoint(IPAddress.Broadcast, 9777);
 		static ControllerDiscovery _data = null;
 		private static readonly object DataLock = new object();
 
@@ -89,7 +95,7 @@ namespace Veltelio
 				// Binding the same port that is broadcast to means the query's own echo can also
 				// arrive, and it is skipped because it does not start with "1 io123".
 				_udpClient = new UdpClient(_listenPort); // UDP listening port            
-				IPEndPoint RemoteEp = new IPEndPoint(IPAddress.Broadcast, _listenPort);
+				IPEndPoint RemoteEp = QueryEndPoint;
 				string bcastaddr = IPAddress.Broadcast.ToString();
 				_repo = repo;
 
