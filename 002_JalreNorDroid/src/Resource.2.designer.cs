@@ -232,6 +232,38 @@ namespace JalreNor.Droid {
 			private Animator() {
 			}
 		}
+		
+		public class Layout {
+
+			// aapt resource value: 0x7f030000
+			public const int Tabbar = 2130903040;
+
+			// aapt resource value: 0x7f030001
+			public const int Toolbar = 2130903041;
+
+			static Layout() {
+				Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+
+			private Layout() {
+			}
+		}
+		
+		public class Raw {
+
+			// aapt resource value: 0x7f040000
+			public const int emergency_siren_short_1 = 2130968576;
+
+			// aapt resource value: 0x7f040001
+			public const int start_siren_switch_on = 2130968577;
+
+			static Raw() {
+				Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+
+			private Raw() {
+			}
+		}
 	}
 }
 #pragma warning restore 1591

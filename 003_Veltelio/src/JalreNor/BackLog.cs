@@ -18,7 +18,7 @@ namespace JalreNor
 
         public static List<string> BackLogList { get; } = new List<string>();
 
-        public static string LogFilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "PanelDevice.log");
+        public static string LogFilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create), "PanelDevice.log");
 
         public static bool GetDebugLogEnabled()
         {

@@ -1,0 +1,355 @@
+// Stand-in for Xamarin.Forms' Android activity (Xamarin.Forms.Platform.Android.FormsAppCompatActivity):
+// LoadApplication makes the app current and starts it; the activity's resume and pause send the
+// app's resume and sleep; and, in place of the native page renderers, a presenter sends the
+// shown pages' Appearing and Disappearing and answers alerts, action sheets and prompts with
+// stand-in AlertDialogs.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using AndroidX.AppCompat.App;
+using Xamarin.Forms.Internals;
+using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
+
+namespace Xamarin.Forms.Platform.Android
+{
+    public class FormsAppCompatActivity : AppCompatActivity
+    {
+        Application _application;
+        PagePresenter _presenter;
+        bool _paused;
+
+        public static int TabLayoutResource { get; set; }
+
+        public static int ToolbarResource { get; set; }
+
+        /// <summary>
+        /// The page on screen: the top modal page or else the main page, and within a
+        /// NavigationPage its current page. Null before the first resume.
+        /// </summary>
+        public Page ShownPage => _presenter?.ShownPage;
+
+        public override void OnBackPressed()
+        {
+            if (_presenter?.TopPage?.SendBackButtonPressed() == true)
+            {
+                return;
+            }
+            base.OnBackPressed();
+        }
+
+        protected void LoadApplication(Application application)
+        {
+            if (application == null)
+            {
+                throw new ArgumentNullException(nameof(application));
+            }
+            _presenter?.Detach();
+            _application = application;
+            _presenter = new PagePresenter(this, application);
+            Application.SetCurrentApplication(application);
+            application.SendStart();
+        }
+
+        protected override void OnResume()
+        {
+            base.OnResume();
+            if (_application == null)
+            {
+                return;
+            }
+            if (_paused)
+            {
+                _paused = false;
+                _application.SendResume();
+            }
+            _presenter.Attach();
+        }
+
+        protected override void OnPause()
+        {
+            if (_application != null)
+            {
+                _paused = true;
+                _application.SendSleep();
+            }
+            base.OnPause();
+        }
+
+        protected override void OnDestroy()
+        {
+            _presenter?.Detach();
+            base.OnDestroy();
+        }
+    }
+
+    sealed class PagePresenter
+    {
+        readonly global::Android.App.Activity _activity;
+        readonly Application _application;
+        readonly List<Page> _shown = new List<Page>();
+        readonly Dictionary<NavigationPage, Page> _navigationCurrent = new Dictionary<NavigationPage, Page>();
+        bool _attached;
+
+        public PagePresenter(global::Android.App.Activity activity, Application application)
+        {
+            _activity = activity;
+            _application = application;
+        }
+
+        /// <summary>
+        /// The main page or the top modal page.
+        /// </summary>
+        public Page TopPage => _shown.LastOrDefault();
+
+        public Page ShownPage => TopPage is NavigationPage navigation ? navigation.CurrentPage : TopPage;
+
+        public void Attach()
+        {
+            if (_attached)
+            {
+                return;
+            }
+            _attached = true;
+            _application.PropertyChanged += OnApplicationPropertyChanged;
+            _application.ModalPushed += OnModalPushed;
+            _application.ModalPopped += OnModalPopped;
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, OnAlert);
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, OnActionSheet);
+            MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, OnPrompt);
+            ShowMainPage();
+        }
+
+        public void Detach()
+        {
+            if (!_attached)
+            {
+                return;
+            }
+            _attached = false;
+            _application.PropertyChanged -= OnApplicationPropertyChanged;
+            _application.ModalPushed -= OnModalPushed;
+            _application.ModalPopped -= OnModalPopped;
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
+            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
+            MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
+            HideTop();
+            _shown.Clear();
+        }
+
+        void ShowMainPage()
+        {
+            if (_application.MainPage != null)
+            {
+                _shown.Add(_application.MainPage);
+                Appear(_application.MainPage);
+            }
+        }
+
+        void HideTop()
+        {
+            if (TopPage != null)
+            {
+                Disappear(TopPage);
+            }
+        }
+
+        void OnApplicationPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName != nameof(Application.MainPage))
+            {
+                return;
+            }
+            HideTop();
+            _shown.Clear();
+            ShowMainPage();
+        }
+
+        void OnModalPushed(object sender, ModalPushedEventArgs e)
+        {
+            HideTop();
+            _shown.Add(e.Modal);
+            Appear(e.Modal);
+        }
+
+        void OnModalPopped(object sender, ModalPoppedEventArgs e)
+        {
+            if (!_shown.Remove(e.Modal))
+            {
+                return;
+            }
+            Disappear(e.Modal);
+            if (TopPage != null)
+            {
+                Appear(TopPage);
+            }
+        }
+
+        void Appear(Page page)
+        {
+            page.IsPlatformEnabled = true;
+            if (page is NavigationPage navigation)
+            {
+                navigation.Pushed += OnNavigated;
+                navigation.Popped += OnNavigated;
+                navigation.PoppedToRoot += OnNavigated;
+                _navigationCurrent[navigation] = navigation.CurrentPage;
+                if (navigation.CurrentPage != null)
+                {
+                    navigation.CurrentPage.IsPlatformEnabled = true;
+                }
+            }
+            // A NavigationPage passes Appearing on to its current page.
+            page.SendAppearing();
+        }
+
+        void Disappear(Page page)
+        {
+            if (page is NavigationPage navigation)
+            {
+                navigation.Pushed -= OnNavigated;
+                navigation.Popped -= OnNavigated;
+                navigation.PoppedToRoot -= OnNavigated;
+                _navigationCurrent.Remove(navigation);
+            }
+            page.SendDisappearing();
+        }
+
+        void OnNavigated(object sender, NavigationEventArgs e)
+        {
+            var navigation = (NavigationPage)sender;
+            _navigationCurrent.TryGetValue(navigation, out var previous);
+            var current = navigation.CurrentPage;
+            if (previous == current)
+            {
+                return;
+            }
+            _navigationCurrent[navigation] = current;
+            previous?.SendDisappearing();
+            if (current != null)
+            {
+                current.IsPlatformEnabled = true;
+                current.SendAppearing();
+            }
+        }
+
+        bool IsOurs(Page page)
+        {
+            Element element = page;
+            while (element.Parent != null)
+            {
+                element = element.Parent;
+            }
+            return element == _application;
+        }
+
+        void OnAlert(Page sender, AlertArguments arguments)
+        {
+            if (!IsOurs(sender))
+            {
+                return;
+            }
+            var builder = new AlertDialog.Builder(_activity)
+                .SetTitle(arguments.Title)
+                .SetMessage(arguments.Message);
+            bool answered = false;
+            if (arguments.Accept != null)
+            {
+                builder.SetPositiveButton(arguments.Accept, (s, e) =>
+                {
+                    answered = true;
+                    arguments.SetResult(true);
+                });
+            }
+            builder.SetNegativeButton(arguments.Cancel, (s, e) =>
+            {
+                answered = true;
+                arguments.SetResult(false);
+            });
+            Show(builder, () =>
+            {
+                if (!answered)
+                {
+                    arguments.SetResult(false);
+                }
+            });
+        }
+
+        void OnActionSheet(Page sender, ActionSheetArguments arguments)
+        {
+            if (!IsOurs(sender))
+            {
+                return;
+            }
+            var buttons = arguments.Buttons?.ToArray() ?? new string[0];
+            bool answered = false;
+            void Answer(string result)
+            {
+                answered = true;
+                arguments.SetResult(result);
+            }
+            var builder = new AlertDialog.Builder(_activity)
+                .SetTitle(arguments.Title)
+                .SetItems(buttons, (s, e) => Answer(buttons[e.Which]));
+            if (arguments.Cancel != null)
+            {
+                builder.SetNegativeButton(arguments.Cancel, (s, e) => Answer(arguments.Cancel));
+            }
+            if (arguments.Destruction != null)
+            {
+                builder.SetPositiveButton(arguments.Destruction, (s, e) => Answer(arguments.Destruction));
+            }
+            Show(builder, () =>
+            {
+                if (!answered)
+                {
+                    arguments.SetResult(arguments.Cancel);
+                }
+            });
+        }
+
+        void OnPrompt(Page sender, PromptArguments arguments)
+        {
+            if (!IsOurs(sender))
+            {
+                return;
+            }
+            var input = new global::Android.Widget.EditText(_activity)
+            {
+                Text = arguments.InitialValue ?? ""
+            };
+            bool answered = false;
+            var builder = new AlertDialog.Builder(_activity)
+                .SetTitle(arguments.Title)
+                .SetMessage(arguments.Message)
+                .SetView(input)
+                .SetPositiveButton(arguments.Accept, (s, e) =>
+                {
+                    answered = true;
+                    arguments.SetResult(input.Text);
+                })
+                .SetNegativeButton(arguments.Cancel, (s, e) =>
+                {
+                    answered = true;
+                    arguments.SetResult(null);
+                });
+            Show(builder, () =>
+            {
+                if (!answered)
+                {
+                    arguments.SetResult(null);
+                }
+            });
+        }
+
+        void Show(AlertDialog.Builder builder, Action dismissed)
+        {
+            _activity.RunOnUiThread(() =>
+            {
+                var dialog = builder.Create();
+                dialog.DismissEvent += (s, e) => dismissed();
+                dialog.Show();
+            });
+        }
+    }
+}

@@ -1,0 +1,84 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.Content;
+using Android.StandIn;
+using JalreNor.Droid;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+
+namespace JalreNor.Tests
+{
+    /// <summary>
+    /// The panel as the Android stand-in runs it: one main thread pumping the looper for the whole
+    /// test run, on which MainActivity is launched and the screen is read.
+    /// </summary>
+    internal static class Panel
+    {
+        static Panel()
+        {
+            var thread = new Thread(() =>
+            {
+                MainLooper.Prepare();
+                while (true)
+                {
+                    try
+                    {
+                        MainLooper.Run();
+                    }
+                    catch (Exception e)
+                    {
+                        Console.WriteLine("Main thread: " + e);
+                    }
+                }
+            }) { IsBackground = true };
+            thread.Start();
+        }
+
+        public static Task<T> OnMainThread<T>(Func<T> action)
+        {
+            var done = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+            MainLooper.Post(() =>
+            {
+                try
+                {
+                    done.SetResult(action());
+                }
+                catch (Exception e)
+                {
+                    done.SetException(e);
+                }
+            });
+            return done.Task;
+        }
+
+        public static Task OnMainThread(Action action) => OnMainThread(() => { action(); return true; });
+
+        /// <summary>
+        /// Launches MainActivity as Android does and returns it with the page it shows at once.
+        /// </summary>
+        public static Task<(MainActivity Activity, Page Page)> LaunchAsync() => OnMainThread(() =>
+        {
+            var activity = (MainActivity)StandInDevice.Launch(new Intent(Android.App.Application.Context, typeof(MainActivity)));
+            return (activity, activity.ShownPage);
+        });
+
+        public static Task<Page> ShownPageAsync() => OnMainThread(() => (StandInDevice.TopActivity as FormsAppCompatActivity)?.ShownPage);
+
+        public static async Task<TPage> WaitForPageAsync<TPage>(int seconds = 30) where TPage : Page
+        {
+            var watch = Stopwatch.StartNew();
+            while (true)
+            {
+                if (await ShownPageAsync() is TPage page)
+                {
+                    return page;
+                }
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(seconds), typeof(TPage).Name + " not shown in " + seconds + " s");
+                await Task.Delay(50);
+            }
+        }
+    }
+}
