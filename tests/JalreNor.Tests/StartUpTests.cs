@@ -12,7 +12,7 @@ namespace JalreNor.Tests
     /// <summary>
     /// The Android head: start-up, start after boot, and the platform services the app asks for.
     /// </summary>
-    [Collection("Site")]
+    [Collection("Panel")]
     public class StartUpTests
     {
         [Fact]
