@@ -12,11 +12,13 @@ namespace JalreNor.Tests
     /// <summary>
     /// The Android head: start-up, start after boot, and the platform services the app asks for.
     /// </summary>
-    [Collection("Panel")]
+    [Collection("Site")]
     public class StartUpTests
     {
         [Fact]
-        public async Task MainActivityStartsTheAppOnTheSplashPageThenSetupWithoutASavedLogin()
+        public Task MainActivityStartsTheAppOnTheSplashPageThenSetupWithoutASavedLogin() => OwnProcess.RunAsync(StartUp);
+
+        private static async Task StartUp()
         {
             var (activity, firstPage) = await Panel.LaunchAsync();
 
@@ -29,7 +31,9 @@ namespace JalreNor.Tests
         }
 
         [Fact]
-        public async Task BootStartsMainActivityInANewTask()
+        public Task BootStartsMainActivityInANewTask() => OwnProcess.RunAsync(Boot);
+
+        private static async Task Boot()
         {
             var intentsBefore = StandInDevice.StartedIntents.Count;
 
@@ -42,7 +46,9 @@ namespace JalreNor.Tests
         }
 
         [Fact]
-        public async Task ServicesAnswerFromTheDevice()
+        public Task ServicesAnswerFromTheDevice() => OwnProcess.RunAsync(Services);
+
+        private static async Task Services()
         {
             await Panel.LaunchAsync();
             StandInDevice.BatteryLevel = 45;
