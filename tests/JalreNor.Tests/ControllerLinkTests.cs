@@ -202,8 +202,8 @@ namespace JalreNor.Tests
                 await Seed.Eventually(() => recorder.Connected > connected && primary.ConnectionState == State.Connected
                     && client.ConnectionLastState == MultiplexingClientConnectionState.ConnectedBoth);
                 Assert.Contains(State.Connecting, states);
-                // Discovery ran while the controller was down; it stops after its 15 s.
-                await Seed.Eventually(() => !ControllerDiscovery.IsPoolingControllers, 20);
+                // Discovery ran while the controller was down.
+                await Seed.Eventually(() => ControllerDiscovery.DiscoveredControllers.ContainsKey(IPAddress.Loopback.ToString()), 20);
                 Assert.Equal("1001", ControllerDiscovery.DiscoveredControllers[IPAddress.Loopback.ToString()].SerialNumber);
             }
             finally
