@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.Content;
@@ -66,6 +67,19 @@ namespace JalreNor.Tests
         });
 
         public static Task<Page> ShownPageAsync() => OnMainThread(() => (StandInDevice.TopActivity as FormsAppCompatActivity)?.ShownPage);
+
+        public static Task ExecuteAsync(System.Windows.Input.ICommand command, object parameter = null) =>
+            OnMainThread(() => command.Execute(parameter));
+
+        /// <summary>
+        /// The dialog on screen, once one shows.
+        /// </summary>
+        public static async Task<AndroidX.AppCompat.App.AlertDialog> WaitForDialogAsync(int seconds = 30)
+        {
+            AndroidX.AppCompat.App.AlertDialog dialog = null;
+            await Seed.Eventually(() => (dialog = StandInDevice.Dialogs.LastOrDefault(d => d.IsShowing)) != null, seconds);
+            return dialog;
+        }
 
         public static async Task<TPage> WaitForPageAsync<TPage>(int seconds = 30) where TPage : Page
         {

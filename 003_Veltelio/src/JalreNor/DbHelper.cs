@@ -14,9 +14,7 @@ namespace JalreNor
     {
         private static readonly Lazy<SQLiteAsyncConnection> _connection = new Lazy<SQLiteAsyncConnection>(() =>
         {
-            var folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            Directory.CreateDirectory(folder);
-            var path = Path.Combine(folder, "JalreNor.db3");
+            var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "JalreNor.db3");
             using (var connection = new SQLiteConnection(path))
             {
                 connection.CreateTable<Login>();
@@ -38,7 +36,8 @@ namespace JalreNor
         }
 
         /// <summary>
-        /// Replaces the saved login with one for this token, project, zone and panel type.
+        /// Replaces the saved login with one for this token, project, zone and panel type; it is
+        /// the login the app runs from then on.
         /// </summary>
         public static async Task<Login> RefreshDbToken(Token token, Guid projectId, Guid zoneId, int panelType, bool isModule = false)
         {
@@ -51,6 +50,7 @@ namespace JalreNor
             };
             await Connection.DeleteAllAsync<Login>().ConfigureAwait(false);
             await Connection.InsertAsync(login).ConfigureAwait(false);
+            AppData.Global.Login = login;
             return login;
         }
     }

@@ -504,7 +504,7 @@ namespace JalreNor
 		{
 			using (var webClient = GetWebClient())
 			{
-				return await webClient.AppProjectsClient.GetProjectDetailsAsync(project, AppData.Global.Login.ZoneId).ConfigureAwait(false);
+				return await webClient.AppProjectsClient.GetProjectDetailsAsync(project).ConfigureAwait(false);
 			}
 		}
 

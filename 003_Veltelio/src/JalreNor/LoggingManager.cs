@@ -13,7 +13,7 @@ namespace JalreNor
     /// </summary>
     public static class LoggingManager
     {
-        private static string CrashReportPath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "CrashReport.log");
+        private static string CrashReportPath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "CrashReport.log");
 
         public static async Task LogCrashReportAsync()
         {

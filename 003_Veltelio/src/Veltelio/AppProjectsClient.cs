@@ -42,7 +42,7 @@ namespace Veltelio
         /// Fills the given project in place (weather URL, controllers, rebuild advice, then
         /// functions), so project must not be null.
         /// </summary>
-        public async Task<GetProjectDetailsResponse> GetProjectDetailsAsync(Project project, System.Guid zoneId)
+        public async Task<GetProjectDetailsResponse> GetProjectDetailsAsync(Project project, System.Guid? zoneId = null)
         {
             // The "controllers" include is what makes Controllers available to copy below.
             GetProjectDetailsResponse projectResponse = await Client.GetProjectDetailsAsync(project.Id, "controllers");
