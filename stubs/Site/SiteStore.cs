@@ -131,6 +131,8 @@ namespace JalreNor.Site
         public int? From { get; set; }
         public int FromSlot { get; set; }
         public int? FromSlotOf { get; set; }
+        /// <summary>Writes the object's state instead of a slot.</summary>
+        public bool State { get; set; }
     }
 
     public class SeedRelease
@@ -411,7 +413,9 @@ namespace JalreNor.Site
                     var slot = step.FromSlotOf is int slotOf ? Convert.ToInt32(Read(projectId, slotOf, 0), CultureInfo.InvariantCulture) : step.FromSlot;
                     value = Read(projectId, from, slot);
                 }
-                ok &= value != null && Write(projectId, step.Object, step.Slot, value);
+                ok &= value != null && (step.State
+                    ? Change(projectId, step.Object, o => o.State = Convert.ToInt32(value, CultureInfo.InvariantCulture))
+                    : Write(projectId, step.Object, step.Slot, value));
             }
             return ok;
         }

@@ -56,7 +56,7 @@ namespace JalreNor.Tests
             var thermostat = room.OfType<Thermostat>().Single();
             var settings = room.OfType<ThermostatModusSettings>().Single();
             var roomState = room.OfType<RoomState>().Single();
-            var alarm = room.OfType<Alarm>().Single();
+            var alarm = room.OfType<Alarm>().Single(a => a.AlarmType == AlarmType.PatientSignalAlarmState);
             using var client = NewControllerClient();
             await SubscribeAsync(client, room.Concat(new ControllerObject[] { settings.ThermostatModus, dimmer.Scenes }));
 
@@ -111,7 +111,7 @@ namespace JalreNor.Tests
         {
             await using var site = await SiteHost.StartAsync();
             var project = await Seed.LoadProjectDataAsync(await Seed.PanelTokenAsync(site));
-            var alarm = project.Zones[Seed.RoomId].ControllerObjects.OfType<Alarm>().Single();
+            var alarm = project.Zones[Seed.RoomId].ControllerObjects.OfType<Alarm>().Single(a => a.AlarmType == AlarmType.PatientSignalAlarmState);
             using var ts = new TrafficServerClient(project.Controller.TrafficServerHostAddress, clientType: ClientType.WallPanelG2, zoneId: Seed.RoomId);
             var announced = new ConcurrentQueue<string>();
             var alarms = new ConcurrentQueue<AlarmReceivedEventArgs>();

@@ -47,6 +47,7 @@ namespace JalreNor.Tests
         /// </summary>
         public static int Main(string[] args)
         {
+            BackLog.SetDebugLogEnabled(true);
             try
             {
                 var scenario = typeof(Program).Assembly.GetType(args[0]).GetMethod(args[1], BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
@@ -56,6 +57,7 @@ namespace JalreNor.Tests
             catch (Exception e)
             {
                 Console.Error.WriteLine(e);
+                Console.Error.WriteLine("Back log:\n" + string.Join("\n", BackLog.BackLogList.ToArray()));
                 return 1;
             }
         }

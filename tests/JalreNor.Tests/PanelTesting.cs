@@ -68,6 +68,43 @@ namespace JalreNor.Tests
 
         public static Task<Page> ShownPageAsync() => OnMainThread(() => (StandInDevice.TopActivity as FormsAppCompatActivity)?.ShownPage);
 
+        /// <summary>
+        /// Starts from the panel's saved login, as after setup, and waits for its lock page with
+        /// both links up.
+        /// </summary>
+        public static async Task<TPage> OpenLockPageAsync<TPage>(JalreNor.Site.SiteHost site, string mac = Seed.PanelMac) where TPage : Page
+        {
+            await DbHelper.RefreshDbToken(await Seed.PanelTokenAsync(site, mac), Seed.ProjectId, Seed.RoomId, 0, true);
+            await LaunchAsync();
+            var page = await WaitForPageAsync<TPage>();
+            await Seed.Eventually(() => App.Client.ControllerClientManager.Client.ConnectionLastState == Veltelio.MultiplexingClientConnectionState.ConnectedBoth);
+            return page;
+        }
+
+        public static T Find<T>(Element root) where T : Element
+        {
+            return root as T ?? ((IElementController)root).LogicalChildren.Select(Find<T>).FirstOrDefault(found => found != null);
+        }
+
+        /// <summary>
+        /// Double-taps the lock page's logo, then drags its unlock slider to the end.
+        /// </summary>
+        public static async Task UnlockAsync(Page page)
+        {
+            var unlock = Find<UnlockSlider>(page);
+            var logo = unlock.GestureRecognizers.OfType<TapGestureRecognizer>().Single();
+            await ExecuteAsync(logo.Command, logo.CommandParameter);
+            await ExecuteAsync(logo.Command, logo.CommandParameter);
+            await OnMainThread(() =>
+            {
+                var slider = Find<SlideToActView>(page);
+                var pan = (IPanGestureController)slider.GestureRecognizers.OfType<PanGestureRecognizer>().Single();
+                pan.SendPanStarted(slider, 1);
+                pan.SendPan(slider, StandInDevice.ScreenWidthPixels, 0, 1);
+                pan.SendPanCompleted(slider, 1);
+            });
+        }
+
         public static Task ExecuteAsync(System.Windows.Input.ICommand command, object parameter = null) =>
             OnMainThread(() => command.Execute(parameter));
 

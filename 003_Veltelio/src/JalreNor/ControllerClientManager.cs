@@ -8,9 +8,9 @@ namespace JalreNor
 {
     /// <summary>
     /// The panel's links to its controller: the local controller and the traffic server, joined in
-    /// one multiplexing client that a connection monitor watches. It finds the zone's controller
-    /// objects in the loaded project, and asks their state again whenever a link comes up, since
-    /// what is sent before a link is connected is dropped.
+    /// one multiplexing client that a connection monitor watches. It subscribes the zone's
+    /// controller objects from the loaded project, and those the screens add, and asks their state
+    /// again whenever a link comes up, since what is sent before a link is connected is dropped.
     /// </summary>
     public class ControllerClientManager : IConnectionStateDelegate
     {
@@ -31,6 +31,7 @@ namespace JalreNor
             Client = new MultiplexingControllerClient(ClientType.WallPanelG2, trafficServerClient, controllerLogger: logger);
             Client.InitializePrimaryController();
             _connectionStateMonitor = new ConnectionStateMonitor(Client, this);
+            _ = SubscribeAsync(ZoneObjects);
 
             ProjectData.Global.RehashingCompleted += OnRehashingCompleted;
         }

@@ -626,9 +626,8 @@ namespace Veltelio
         /// <returns>The task object.</returns>
         public async Task WriteMessageAsync(string message)
         {
-            // Yielding first lets the caller resume before any write happens.
-            await Task.Yield();
-
+            // The message is queued before this returns, so messages written one after the other
+            // (a set_value and the new_state that acts on it) keep their order.
             if (PrimaryControllerClient != null)
             {
                 // IsSendCmdToControllerOnly forces the local route even when the controller is not

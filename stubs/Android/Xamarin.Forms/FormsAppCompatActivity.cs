@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using Android.StandIn;
 using AndroidX.AppCompat.App;
 using Xamarin.Forms.Internals;
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
@@ -185,9 +186,39 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
+        /// <summary>
+        /// What a page's renderers do for layout: every element of the page, and each one added
+        /// later, counts as rendered, and the page is laid out on the screen.
+        /// </summary>
+        void Render(Page page)
+        {
+            Enable(page);
+            page.DescendantAdded -= OnDescendantAdded;
+            page.DescendantAdded += OnDescendantAdded;
+            var screen = new Rectangle(0, 0, StandInDevice.ScreenWidthPixels / StandInDevice.ScreenDensity, StandInDevice.ScreenHeightPixels / StandInDevice.ScreenDensity);
+            page.Layout(screen);
+        }
+
+        static void Enable(Element element)
+        {
+            if (element is VisualElement visual)
+            {
+                visual.IsPlatformEnabled = true;
+            }
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                Enable(child);
+            }
+        }
+
+        static void OnDescendantAdded(object sender, ElementEventArgs e)
+        {
+            Enable(e.Element);
+        }
+
         void Appear(Page page)
         {
-            page.IsPlatformEnabled = true;
+            Render(page);
             if (page is NavigationPage navigation)
             {
                 navigation.Pushed += OnNavigated;
@@ -196,7 +227,7 @@ namespace Xamarin.Forms.Platform.Android
                 _navigationCurrent[navigation] = navigation.CurrentPage;
                 if (navigation.CurrentPage != null)
                 {
-                    navigation.CurrentPage.IsPlatformEnabled = true;
+                    Render(navigation.CurrentPage);
                 }
             }
             // A NavigationPage passes Appearing on to its current page.
@@ -228,7 +259,7 @@ namespace Xamarin.Forms.Platform.Android
             previous?.SendDisappearing();
             if (current != null)
             {
-                current.IsPlatformEnabled = true;
+                Render(current);
                 current.SendAppearing();
             }
         }
