@@ -247,6 +247,42 @@ namespace JalreNor.Site
                     var controller = store.Project(project).Controllers[0];
                     await link.SendAsync("FW=" + controller.Firmware + "\nhttp=127.0.0.1:" + settings.WebPort.ToString(CultureInfo.InvariantCulture));
                     break;
+                // The devices on the controller's network, one line each.
+                case "d_sonos":
+                    foreach (var player in store.Project(project).Controllers[0].SonosPlayers)
+                    {
+                        await link.SendAsync($"SONOS HouseID={player.HouseId} IP={player.Ip} UUID={player.Uuid}");
+                    }
+                    break;
+                case "d_hue":
+                    foreach (var bridge in store.Project(project).Controllers[0].HueBridges)
+                    {
+                        await link.SendAsync($"HUE IP={bridge.Ip} BridgeID={bridge.BridgeId}");
+                    }
+                    break;
+                // "sonos_send ip PlaySound uri" or "sonos_send ip Play" to a player.
+                case "sonos_send":
+                    var sonos = store.Project(project).Controllers[0].SonosPlayers.FirstOrDefault(p => words.Length > 2 && p.Ip == words[1]);
+                    lock (store.Sync)
+                    {
+                        switch (sonos == null ? null : words[2])
+                        {
+                            case "PlaySound" when words.Length > 3:
+                                sonos.Source = words[3];
+                                break;
+                            case "Play":
+                                sonos.Playing = true;
+                                break;
+                            default:
+                                sonos = null;
+                                break;
+                        }
+                    }
+                    if (sonos == null)
+                    {
+                        await link.SendAsync("err: sonos_send " + rest);
+                    }
+                    break;
             }
         }
     }

@@ -69,6 +69,7 @@ namespace JalreNor.Site
             _web.Lifetime.ApplicationStopping.Register(() => stopping.TrySetResult());
             Stopping = stopping.Task;
             WebApi.Map(_web, Store, Settings);
+            Services.Map(_web, Store);
 
             Controller = new ControllerServer(Store, Settings);
             TrafficServer = new TrafficServer(Store, Settings, certificate);

@@ -15,6 +15,22 @@ namespace JalreNor.Site
         public List<SeedClientDevice> ClientDevices { get; set; } = new List<SeedClientDevice>();
         public List<SeedProject> Projects { get; set; } = new List<SeedProject>();
         public List<SeedRelease> Releases { get; set; } = new List<SeedRelease>();
+        /// <summary>Texts of the documentation call, by "what/language".</summary>
+        public Dictionary<string, string> Documentation { get; set; } = new Dictionary<string, string>();
+        /// <summary>Documents the generic routes start with, by collection (the route with its ids) and key.</summary>
+        public Dictionary<string, Dictionary<string, JToken>> Documents { get; set; } = new Dictionary<string, Dictionary<string, JToken>>();
+        /// <summary>The support-ticket service's ticket fields (its "group" field lists the groups by id).</summary>
+        public List<JObject> TicketFields { get; set; } = new List<JObject>();
+        /// <summary>The radio directory's stations.</summary>
+        public List<SeedStation> Radio { get; set; } = new List<SeedStation>();
+    }
+
+    public class SeedStation
+    {
+        public string Text { get; set; }
+        public string Image { get; set; }
+        public string GuideId { get; set; }
+        public bool Popular { get; set; }
     }
 
     public class SeedSite
@@ -63,6 +79,8 @@ namespace JalreNor.Site
         public Dictionary<string, string> Files { get; set; } = new Dictionary<string, string>();
         public List<SeedObject> Objects { get; set; } = new List<SeedObject>();
         public List<SeedAction> Actions { get; set; } = new List<SeedAction>();
+        /// <summary>The pictures each device (a camera) took, oldest first: files beside site.json.</summary>
+        public Dictionary<Guid, List<string>> Pictures { get; set; } = new Dictionary<Guid, List<string>>();
     }
 
     public class SeedController
@@ -76,6 +94,25 @@ namespace JalreNor.Site
         public string Firmware { get; set; }
         public string AvailableFirmware { get; set; }
         public DateTime? LicenseExpireTimeLocal { get; set; }
+        /// <summary>The Sonos players and Hue bridges on the controller's network, as its d_sonos and d_hue list them.</summary>
+        public List<SeedSonos> SonosPlayers { get; set; } = new List<SeedSonos>();
+        public List<SeedHueBridge> HueBridges { get; set; } = new List<SeedHueBridge>();
+    }
+
+    /// <summary>A Sonos player; sonos_send sets what it plays.</summary>
+    public class SeedSonos
+    {
+        public string HouseId { get; set; }
+        public string Ip { get; set; }
+        public string Uuid { get; set; }
+        public string Source { get; set; }
+        public bool Playing { get; set; }
+    }
+
+    public class SeedHueBridge
+    {
+        public string Ip { get; set; }
+        public string BridgeId { get; set; }
     }
 
     public class SeedZone
@@ -171,6 +208,8 @@ namespace JalreNor.Site
         public Dictionary<string, Dictionary<string, JToken>> Documents { get; } = new Dictionary<string, Dictionary<string, JToken>>();
         public Dictionary<Guid, List<JObject>> ProjectEvents { get; } = new Dictionary<Guid, List<JObject>>();
         public HashSet<Guid> TrialsStarted { get; } = new HashSet<Guid>();
+        /// <summary>Support tickets filed, in arrival order.</summary>
+        public List<JObject> Tickets { get; } = new List<JObject>();
 
         /// <summary>A controller object changed (project, object id, its SSN line).</summary>
         public event Action<Guid, int, string> ObjectChanged;
@@ -193,6 +232,10 @@ namespace JalreNor.Site
                 o.Values = o.Values.Select(v => v is double || v is long ? Convert.ToDouble(v, CultureInfo.InvariantCulture) : v).ToList();
             }
             _objects = Data.Projects.ToDictionary(p => p.ProjectId, p => p.Objects.ToDictionary(o => o.Id));
+            foreach (var collection in Data.Documents)
+            {
+                Documents[collection.Key] = new Dictionary<string, JToken>(collection.Value);
+            }
             _actions = Data.Projects.ToDictionary(p => p.ProjectId, p => p.Actions.ToDictionary(a => a.Id));
         }
 

@@ -430,10 +430,35 @@ namespace JalreNor.Site
                     return owner?.Value<string>("UserId") == c.Query("userId") && store.Documents.Remove(c.Collection("devices/{device}/user")) ? NoContent : NotFound;
                 }
             });
-            Sync("GET", "v1/devices/{device}/pictures", c => NoContent);
-            Sync("GET", "v1/devices/{device}/pictures/{file}", c => NotFound);
-            Sync("GET", "v1/devices/{device}/pictures/{file}/thumbnail", c => NotFound);
-            Doc("v1/devices/{device}/picturelist", "{\"Files\":[]}");
+            // A camera's pictures: all of them as a zip, one by name ("last" the newest), and a
+            // list of those taken in a time range. The stand-in keeps no smaller copies, so a
+            // thumbnail is the picture itself.
+            List<FileInfo> Pictures(Call c) => store.Data.Projects.SelectMany(p => p.Pictures).Where(d => d.Key.ToString() == c.Ids["device"])
+                .SelectMany(d => d.Value).Select(f => new FileInfo(Path.Combine(store.BaseDirectory, f))).ToList();
+            IResult Picture(Call c)
+            {
+                var pictures = Pictures(c);
+                var file = c.Ids["file"] == "last" ? pictures.LastOrDefault() : pictures.FirstOrDefault(f => f.Name == c.Ids["file"]);
+                return file == null ? NotFound : Results.Bytes(File.ReadAllBytes(file.FullName), "image/png");
+            }
+            Sync("GET", "v1/devices/{device}/pictures", c =>
+            {
+                var zip = new MemoryStream();
+                using (var archive = new System.IO.Compression.ZipArchive(zip, System.IO.Compression.ZipArchiveMode.Create, true))
+                {
+                    Pictures(c).ForEach(f => System.IO.Compression.ZipFileExtensions.CreateEntryFromFile(archive, f.FullName, f.Name));
+                }
+                return Results.Bytes(zip.ToArray(), "application/zip");
+            });
+            Sync("GET", "v1/devices/{device}/pictures/{file}", Picture);
+            Sync("GET", "v1/devices/{device}/pictures/{file}/thumbnail", Picture);
+            Sync("GET", "v1/devices/{device}/picturelist", c =>
+            {
+                var from = DateTime.TryParse(c.Query("fromUtc"), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal, out var f) ? f : DateTime.MinValue;
+                var to = DateTime.TryParse(c.Query("toUtc"), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal, out var t) ? t : DateTime.MaxValue;
+                return Json(new JObject { ["Files"] = JArray.FromObject(Pictures(c).Where(p => p.LastWriteTimeUtc >= from && p.LastWriteTimeUtc <= to)
+                    .Select(p => new { p.Name, TimestampUtc = p.LastWriteTimeUtc, Size = p.Length })) });
+            });
 
             // ---- Controllers ----
             Sync("GET", "v1/controllers/{controller}", c =>
@@ -512,8 +537,8 @@ namespace JalreNor.Site
                 return Json(session);
             });
             Sync("GET", "v1/trafficservers", c => Json(new JObject { ["TrafficServers"] = new JArray(new JObject { ["Host"] = "127.0.0.1", ["Port"] = settings.TrafficServerPort }) }));
-            // Public documentation, asked for with the application scheme; the seed holds none.
-            Sync("GET", "v1/server/documentation", c => NotFound, Auth.Application);
+            // Public documentation, asked for with the application scheme.
+            Sync("GET", "v1/server/documentation", c => store.Data.Documentation.TryGetValue(c.Query("what") + "/" + c.Query("language"), out var text) ? Json(text) : NotFound, Auth.Application);
         }
 
         private static bool TryScheme(HttpContext http, string scheme, out string decoded)

@@ -22,10 +22,16 @@ namespace JalreNor.Tests
     {
         public static readonly Guid ProjectId = Guid.Parse("b0000000-0000-4000-8000-000000000001");
         public static readonly Guid RoomId = Guid.Parse("c0000000-0000-4000-8000-000000000101");
+        public static readonly Guid PanelClientId = Guid.Parse("f0000000-0000-4000-8000-000000000001");
+        public static readonly Guid ResidentId = Guid.Parse("a0000000-0000-4000-8000-000000000002");
+        public static readonly Guid ControllerId = Guid.Parse("e0000000-0000-4000-8000-000000000001");
+        public static readonly Guid CameraId = Guid.Parse("d0000000-0000-4000-8000-000000000002");
         public const string PanelMac = "02:00:00:00:00:01";
 
-        public static Task<Token> UserTokenAsync(SiteHost site, string clientType = "WallPanelG2", string password = "nurse-pass") =>
-            new WebClient(site.Hostname).AppTokensClient.GetToken(site.Hostname, "nurse", password, "Solbakken", "1.0.0", forcedClientType: clientType);
+        public static Task<Token> UserTokenAsync(SiteHost site, string clientType = "WallPanelG2", string password = "nurse-pass", string user = "nurse") =>
+            new WebClient(site.Hostname).AppTokensClient.GetToken(site.Hostname, user, password, "Solbakken", "1.0.0", forcedClientType: clientType);
+
+        public static Task<Token> ResidentTokenAsync(SiteHost site) => UserTokenAsync(site, password: "ruth-pass", user: "ruth");
 
         /// <summary>As panel setup asks: the MAC without colons.</summary>
         public static Task<Token> PanelTokenAsync(SiteHost site, string mac = PanelMac) =>

@@ -9,7 +9,8 @@ namespace JalreNor.Tests
     {
         /// <summary>
         /// Code page 1252, which the controller link uses, as Mono on Android has it; discovery
-        /// aimed at the Site's UDP port, so no test broadcasts; and the run's own data folder.
+        /// aimed at the Site's UDP port, so no test broadcasts; the support-ticket and radio services
+        /// aimed at the Site; and the run's own data folder.
         /// </summary>
         [ModuleInitializer]
         internal static void RegisterCodePages()
@@ -23,6 +24,8 @@ namespace JalreNor.Tests
             System.Environment.SetEnvironmentVariable("ANDROID_STANDIN_DATA", System.IO.Path.Combine(data, "android"));
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             ControllerDiscovery.QueryEndPoint = new IPEndPoint(IPAddress.Loopback, 9778);
+            Veltelio.WebClient.FreshdeskApiUrl = "https://127.0.0.1:5443/freshdesk/api/v2/";
+            Veltelio.WebClient.RadioDirectoryUrl = "https://127.0.0.1:5443/radiotime/";
         }
     }
 }

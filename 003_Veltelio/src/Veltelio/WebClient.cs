@@ -83,6 +83,17 @@ namespace Veltelio
 
         private static string _applicationKey = "YOUR_APPLICATION_KEY";
 
+        /// <summary>
+        /// Where GetChannelsAsync reads the radio directory's station lists; a run can point it at
+        /// another server.
+        /// </summary>
+        public static string RadioDirectoryUrl { get; set; } = "http://opml.radiotime.com/";
+
+        /// <summary>
+        /// The support-ticket API the Freshdesk calls go to; a run can point it at another server.
+        /// </summary>
+        public static string FreshdeskApiUrl { get; set; } = "https://veltelio.freshdesk.com/api/v2/";
+
         public AppTokensClient AppTokensClient;
 
         public AppTrafficServersClient AppTrafficServersClient;
@@ -1001,7 +1012,7 @@ namespace Veltelio
             var cachedEvents = new List<Event>();
             try
             {
-                var skip = 1;
+                var skip = 0;
                 var take = 100;
                 // The window is the last seven days in UTC with an open end. For example, a call
                 // at 12:00 UTC starts at 12:00 UTC seven days earlier. At most take = 100 events
@@ -1575,11 +1586,11 @@ namespace Veltelio
             string url;
             if (!String.IsNullOrEmpty(search))
             {
-                url = "http://opml.radiotime.com/search.ashx?query=" + search;
+                url = RadioDirectoryUrl + "search.ashx?query=" + search;
             }
             else
             {
-                url = "http://opml.radiotime.com/Browse.ashx?id=r100392&filter=s:popular";
+                url = RadioDirectoryUrl + "Browse.ashx?id=r100392&filter=s:popular";
             }
             var channels = new List<RadioChannel>();
             using (var httpClient = new HttpClient())
@@ -1712,7 +1723,7 @@ namespace Veltelio
                 request_.Content = content;
                 request_.Method = new HttpMethod("POST");
                 request_.Headers.Accept.Add(MediaTypeWithQualityHeaderValue.Parse("application/json"));
-                request_.RequestUri = new Uri("https://veltelio.freshdesk.com/api/v2/tickets", UriKind.RelativeOrAbsolute);
+                request_.RequestUri = new Uri(FreshdeskApiUrl + "tickets", UriKind.RelativeOrAbsolute);
                 // A non-success status does not throw; body and status are returned together for
                 // the caller to check.
                 var response_ = await httpClient.SendAsync(request_, HttpCompletionOption.ResponseHeadersRead).ConfigureAwait(false);
@@ -1746,7 +1757,7 @@ namespace Veltelio
                 httpClient.DefaultRequestHeaders.Authorization = authenticationHeaderValue;
                 request_.Method = new HttpMethod("GET");
                 request_.Headers.Accept.Add(MediaTypeWithQualityHeaderValue.Parse("application/json"));
-                request_.RequestUri = new Uri("https://veltelio.freshdesk.com/api/v2/ticket_fields", UriKind.RelativeOrAbsolute);
+                request_.RequestUri = new Uri(FreshdeskApiUrl + "ticket_fields", UriKind.RelativeOrAbsolute);
                 var response_ = await httpClient.SendAsync(request_, HttpCompletionOption.ResponseHeadersRead).ConfigureAwait(false);
                 try
                 {
