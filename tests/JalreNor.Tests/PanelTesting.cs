@@ -81,6 +81,16 @@ namespace JalreNor.Tests
             return page;
         }
 
+        /// <summary>
+        /// The global settings page, opened from the room panel's lock page.
+        /// </summary>
+        public static async Task<GlobalSettingsViewModel> OpenSettingsAsync(JalreNor.Site.SiteHost site)
+        {
+            var lockPage = await OpenLockPageAsync<RoomPanelLockPage>(site);
+            await ExecuteAsync(((BaseViewModel)lockPage.BindingContext).ViewGlobalSettingsCommand);
+            return (GlobalSettingsViewModel)(await WaitForPageAsync<GlobalSettingsPage>()).BindingContext;
+        }
+
         public static T Find<T>(Element root) where T : Element
         {
             return root as T ?? ((IElementController)root).LogicalChildren.Select(Find<T>).FirstOrDefault(found => found != null);

@@ -27,10 +27,10 @@ namespace JalreNor.Tests
             Assert.Equal(Seed.ProjectId, project.Id);
             Assert.Equal("127.0.0.1", project.Controller.PublicIp);
             Assert.Equal(new[] { "OnOffSwitch", "Dimmer", "Blinds", "Thermostat", "ThermostatModus", "ThermostatModusSettings", "RoomState", "Alarm",
-                    "RoomLightModus", "AirFlowModus", "Alarm", "Alarm", "Alarm", "Alarm", "DefaultSetting" },
+                    "RoomLightModus", "AirFlowModus", "Alarm", "Alarm", "Alarm", "Alarm", "DefaultSetting", "Alarm", "Alarm" },
                 project.Zones[Seed.RoomId].ControllerObjects.Select(o => o.GetType().Name));
             Assert.Equal(new[] { AlarmType.PatientSignalAlarmState, AlarmType.PatientSignalAlarmPresent, AlarmType.PatientSignalAlarmNormal,
-                    AlarmType.PatientSignalAlarmAssistance, AlarmType.PatientSignalAlarmEmergency },
+                    AlarmType.PatientSignalAlarmAssistance, AlarmType.PatientSignalAlarmEmergency, AlarmType.NormalAlarmState, AlarmType.NormalAlarmState },
                 project.ControllerObjects.OfType<Alarm>().Select(a => a.AlarmType));
             Assert.Equal("Room 101", zone.Name);
         }

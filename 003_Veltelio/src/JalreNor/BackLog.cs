@@ -16,7 +16,21 @@ namespace JalreNor
 
         private static bool _isDebugLogEnabled;
 
-        public static List<string> BackLogList { get; } = new List<string>();
+        private static readonly List<string> Lines = new List<string>();
+
+        /// <summary>
+        /// A copy of the lines in memory, oldest first, so it may be read while lines are added.
+        /// </summary>
+        public static List<string> BackLogList
+        {
+            get
+            {
+                lock (Lines)
+                {
+                    return new List<string>(Lines);
+                }
+            }
+        }
 
         public static string LogFilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create), "PanelDevice.log");
 
@@ -56,12 +70,12 @@ namespace JalreNor
         private static void Add(string level, string message)
         {
             var line = $"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff} {level}: {message}";
-            lock (BackLogList)
+            lock (Lines)
             {
-                BackLogList.Add(line);
-                if (BackLogList.Count > MaxLines)
+                Lines.Add(line);
+                if (Lines.Count > MaxLines)
                 {
-                    BackLogList.RemoveAt(0);
+                    Lines.RemoveAt(0);
                 }
 
                 try

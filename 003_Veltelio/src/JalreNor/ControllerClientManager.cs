@@ -111,6 +111,8 @@ namespace JalreNor
 
         private void OnRehashingCompleted(object sender, ProjectModifiedEventArgs e)
         {
+            // The next login check reports the rehashed project.
+            JalreNorClient.IsProjectModified = true;
             RehashingCompleted();
         }
 

@@ -48,10 +48,10 @@ namespace Veltelio
       {
         // Index 1 holds the start time, index 2 the end time. The value is formatted as hex, not
         // binary.
-        string binaryString = System.Convert.ToString((int)AlarmValidTime.Values[isStart ? 1 : 2], 16);
+        string binaryString = System.Convert.ToString(System.Convert.ToInt32(AlarmValidTime.Values[isStart ? 1 : 2]), 16).PadLeft(7, '0');
         // Seven hex digits split as weekday (2), minutes (3), state (1), mode (1); e.g. "1A05B21"
-        // gives weekday 0x1A=26, minutes 0x05B=91, state 2, mode 1. Leading zero digits would
-        // shorten the string and fail this check.
+        // gives weekday 0x1A=26, minutes 0x05B=91, state 2, mode 1. Leading zero digits are put
+        // back, so weekdays below 0x10 (Monday to Thursday only) still read.
         if (binaryString.Length == 7)
         {
           try

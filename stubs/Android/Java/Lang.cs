@@ -64,11 +64,13 @@ namespace Java.Lang
         }
 
         /// <summary>
-        /// Starts the program cmdarray[0] with the rest as its arguments; standard error is read
-        /// and dropped. A program that cannot start throws, as Java's IOException does.
+        /// Starts the program cmdarray[0] with the rest as its arguments, recorded in
+        /// StandInDevice.ExecutedCommands; standard error is read and dropped. A program that
+        /// cannot start throws, as Java's IOException does.
         /// </summary>
         public Process Exec(string[] cmdarray)
         {
+            StandInDevice.Executed(cmdarray);
             var info = new ProcessStartInfo(cmdarray[0])
             {
                 UseShellExecute = false,

@@ -1,6 +1,7 @@
 // Stand-in for the Android device and its system services' state: package and folders, build
-// values, battery, system settings, permissions, volume, power, and the activities, dialogs and
-// media players that are live. A host or test sets the state; the Android stand-in reads it.
+// values, battery, system settings, permissions, volume, power, the commands run, and the
+// activities, dialogs and media players that are live. A host or test sets the state; the Android
+// stand-in reads it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -113,6 +114,11 @@ namespace Android.StandIn
         /// </summary>
         public static List<Intent> StartedIntents { get; } = new List<Intent>();
 
+        /// <summary>
+        /// Every command line passed to Runtime.exec, in order, whether or not its program ran.
+        /// </summary>
+        public static List<string[]> ExecutedCommands { get; } = new List<string[]>();
+
         public static int MusicVolume { get; set; } = 8;
 
         public static int MusicMaxVolume { get; set; } = 15;
@@ -220,6 +226,14 @@ namespace Android.StandIn
             if (intent.ComponentType != null && typeof(Activity).IsAssignableFrom(intent.ComponentType))
             {
                 MainLooper.Post(() => Launch(intent));
+            }
+        }
+
+        internal static void Executed(string[] command)
+        {
+            lock (Gate)
+            {
+                ExecutedCommands.Add(command);
             }
         }
 
