@@ -46,6 +46,20 @@ namespace JalreNor.Tests
         }
 
         [Fact]
+        public void AdminCallbacksRunAndStartNothing()
+        {
+            var receiver = new AdminReceiver();
+            var intentsBefore = StandInDevice.StartedIntents.Count;
+
+            receiver.OnReceive(null, new Intent(Android.App.Admin.DeviceAdminReceiver.ActionDeviceAdminEnabled));
+            receiver.OnReceive(null, new Intent("android.app.action.DEVICE_ADMIN_DISABLED"));
+            receiver.OnLockTaskModeEntering(null, new Intent(), "no.veltelio.panel");
+            receiver.OnLockTaskModeExiting(null, new Intent());
+
+            Assert.Equal(intentsBefore, StandInDevice.StartedIntents.Count);
+        }
+
+        [Fact]
         public Task ServicesAnswerFromTheDevice() => OwnProcess.RunAsync(Services);
 
         private static async Task Services()
