@@ -276,21 +276,8 @@ namespace Veltelio
 
 		public virtual void OnZoneEventModified(ControllerMessage message)
 		{
-			// The payload is the second space-separated field: Base64 of UTF-8 JSON. If splitting,
-			// decoding or deserialising fails, handlers are still called with a null update.
-			TrafficServerClientLib.TrafficServer.ZoneEventUpdate zoneUpdate = null;
-
-			try
-			{
-				var pars = message.Value.Split(' ');
-				zoneUpdate = JsonConvert.DeserializeObject<TrafficServerClientLib.TrafficServer.ZoneEventUpdate>(Utils.Crypto.Crypt.Base64DecodeString(pars[1]));
-			}
-			catch
-			{
-			}
-
 			ZoneEventModified?.Invoke(this,
-				new ZoneEventModifiedEventArgs(zoneUpdate,
+				new ZoneEventModifiedEventArgs(ReadZoneUpdate<TrafficServerClientLib.TrafficServer.ZoneEventUpdate>(message),
 					message.Header.OperationId));
 		}
 
@@ -298,21 +285,24 @@ namespace Veltelio
 
 		public virtual void OnZonePresenceModified(ControllerMessage message)
 		{
-			// Same format and null-on-failure rule as OnZoneEventModified.
-			TrafficServerClientLib.TrafficServer.ZonePresenceUpdate zoneUpdate = null;
+			ZonePresenceModified?.Invoke(this,
+				new ZonePresenceModifiedEventArgs(ReadZoneUpdate<TrafficServerClientLib.TrafficServer.ZonePresenceUpdate>(message),
+					message.Header.OperationId));
+		}
 
+		private static T ReadZoneUpdate<T>(ControllerMessage message) where T : class
+		{
+			// The payload is the second space-separated field: Base64 of UTF-8 JSON. If splitting,
+			// decoding or deserialising fails, handlers are still called with a null update.
 			try
 			{
 				var pars = message.Value.Split(' ');
-				zoneUpdate = JsonConvert.DeserializeObject<TrafficServerClientLib.TrafficServer.ZonePresenceUpdate>(Utils.Crypto.Crypt.Base64DecodeString(pars[1]));
+				return JsonConvert.DeserializeObject<T>(Utils.Crypto.Crypt.Base64DecodeString(pars[1]));
 			}
 			catch
 			{
+				return null;
 			}
-
-			ZonePresenceModified?.Invoke(this,
-				new ZonePresenceModifiedEventArgs(zoneUpdate,
-					message.Header.OperationId));
 		}
 
 		public event NewProjectModifiedEventHandler NewProjectModified;
@@ -616,7 +606,7 @@ namespace Veltelio
 							OnRpcReceived(guid, functionId, paramStr);
 						}
 					}
-					else if ( value.StartsWith( nameof(NudgeEventChangedNotification).ToString().ToUpper(), StringComparison.Ordinal ) )
+					else if ( value.StartsWith( nameof(NudgeEventChangedNotification).ToUpper(), StringComparison.Ordinal ) )
 					{
 						OnEventReceived( DateTime.Now, nameof(NudgeEventChangedNotification) + " " + message.Header.OperationId, message.Value );
 					}
