@@ -27,7 +27,7 @@ namespace Veltelio
 		/// Where "query_ctrl" is sent: the broadcast address on port 9777, unless a run points it
 		/// at one responder (the Site stand-in answers on 127.0.0.1:9778).
 		/// </summary>
-		public static IPEndPoint QueryEndPoint { get; set; } = new IPEndPoint(IPAddress.Broadcast, 9777);
+		public static IPEndPoint QueryEndPoint { get; set; } = new IPEndPoint(IPAddress.Broadcast, _listenPort);
 		static ControllerDiscovery _data = null;
 		private static readonly object DataLock = new object();
 
