@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Threading.Tasks;
 
 namespace Veltelio {
@@ -30,11 +29,6 @@ namespace Veltelio {
   }
 
   public interface IConnectionStateMonitor {
-    void Unsubscribe();
-    Task SpuxDiscoveryAsync(int timeout = 15);
-    void UploadDebugMessages();
-    void SubscribeToDebugMessages();
-    void UnsubscribeFromDebugMessages();
   }
 
   public interface ISonosDelegate {
@@ -52,8 +46,5 @@ namespace Veltelio {
   }
 
   public interface IAITelemetry {
-    void TrackEvent(string eventName, Dictionary<string, string> properties = null, Dictionary<string, double> metrics = null, string operationId = null);
-    void TrackException(Exception exceptionTelemetry, Dictionary<string, string> properties, Dictionary<string, double> metrics, string operationId);
-    void TrackTrace(string message, Dictionary<string, string> properties, string operationId);
   }
 }
