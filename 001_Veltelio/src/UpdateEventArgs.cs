@@ -11,10 +11,7 @@ namespace Veltelio
     public delegate void ProjectModifiedEventHandler(object sender, ProjectModifiedEventArgs e);
 
     public delegate void SubscriptionExpiredEventHandler(object sender, SubscriptionExpiredEventArgs e);
-}
 
-namespace Veltelio
-{
     public delegate void AlarmEventHandler(object sender, AlarmEventArgs e);
 
     public delegate void EventReceivedEventHandler(object sender, EventReceivedEventArgs e);

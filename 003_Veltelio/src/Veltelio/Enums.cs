@@ -164,6 +164,7 @@ namespace Veltelio {
     Saving = 2,
     FrostProtection = 4,
   }
+
   public enum ActionType {
     On = 0,
   }
