@@ -23,17 +23,17 @@ namespace JalreNor.Droid
         static Object lockerMediaPlayer;
 
         public MediaImplementation() {
-            BackLog.AddBackLogDebug("MediaImplementation.MediaImplementation(): start");
+            BackLog.AddDebugBackLog("MediaImplementation.MediaImplementation(): start");
             lockerMediaPlayer = new Object();
             _audioManager = (AudioManager)Android.App.Application.Context.GetSystemService(Context.AudioService);
-            BackLog.AddBackLogDebug("MediaImplementation.MediaImplementation(): end");
+            BackLog.AddDebugBackLog("MediaImplementation.MediaImplementation(): end");
         }
 
         public float MediaVolume
         {
             get
             {
-                BackLog.AddBackLogDebug("MediaImplementation.MediaVolume: start");
+                BackLog.AddDebugBackLog("MediaImplementation.MediaVolume: start");
                 return _audioManager.GetStreamVolume(Stream.Music);
             }
         }
@@ -42,7 +42,7 @@ namespace JalreNor.Droid
         {
             get
             {
-                BackLog.AddBackLogDebug("MediaImplementation.MediaMaxVolume: start");
+                BackLog.AddDebugBackLog("MediaImplementation.MediaMaxVolume: start");
                 return _audioManager.GetStreamMaxVolume(Stream.Music);
             }
         }
@@ -53,15 +53,15 @@ namespace JalreNor.Droid
         /// </summary>
         public void SetMediaVolume(int level)
         {
-            BackLog.AddBackLogDebug("MediaImplementation.SetMediaVolume: start");
+            BackLog.AddDebugBackLog("MediaImplementation.SetMediaVolume: start");
             _audioManager.SetStreamVolume(Stream.Music, level, 0);
-            BackLog.AddBackLogDebug("MediaImplementation.SetMediaVolume: end");
+            BackLog.AddDebugBackLog("MediaImplementation.SetMediaVolume: end");
         }
 
 #pragma warning disable CS0618
         public void StartPlaying(string mediaFile, bool isLooping)
         {
-            BackLog.AddBackLogDebug("MediaImplementation.StartPlaying: start");
+            BackLog.AddDebugBackLog("MediaImplementation.StartPlaying: start");
             lock (lockerMediaPlayer)
             {
                 // The previous player is stopped and released before a new one is created.
@@ -111,7 +111,7 @@ namespace JalreNor.Droid
                 // alive until StopPlaying.
                 _mediaPlayer.Looping = isLooping;
                 _mediaPlayer.SetOnCompletionListener(this);
-                BackLog.AddBackLogDebug("MediaImplementation.startPlaying: end");
+                BackLog.AddDebugBackLog("MediaImplementation.startPlaying: end");
             }
         }
 #pragma warning restore CS0618
@@ -126,8 +126,8 @@ namespace JalreNor.Droid
         void StopPlayingImpl()
         {
             Log.Debug("action", "Stop playing ");
-            BackLog.AddBackLogDebug("MediaImplementation.stopPlaying: start");
-            BackLog.AddBackLogDebug("MediaImplementation.stopPlaying _mediaPlayer:" + (_mediaPlayer == null ? "Is Null" : (_mediaPlayer.IsPlaying ? "Is Playing" : "is Not playing")));
+            BackLog.AddDebugBackLog("MediaImplementation.stopPlaying: start");
+            BackLog.AddDebugBackLog("MediaImplementation.stopPlaying _mediaPlayer:" + (_mediaPlayer == null ? "Is Null" : (_mediaPlayer.IsPlaying ? "Is Playing" : "is Not playing")));
             
             try
             {
@@ -136,7 +136,7 @@ namespace JalreNor.Droid
                     _mediaPlayer.Looping = false;
                     if (_mediaPlayer.IsPlaying)
                     {
-                        BackLog.AddBackLogDebug("Mediaplayer was playing");
+                        BackLog.AddDebugBackLog("Mediaplayer was playing");
                     }
                     // After Stop, IsPlaying is polled up to 10 times at 200 ms, about 2 seconds in
                     // all, before the player is released.
@@ -150,7 +150,7 @@ namespace JalreNor.Droid
                         {
                             break;
                         }
-                        BackLog.AddBackLogDebug(string.Format("Waiting for player to stop playing - waited {0} ms", playerStopTryTimes * 200));
+                        BackLog.AddDebugBackLog(string.Format("Waiting for player to stop playing - waited {0} ms", playerStopTryTimes * 200));
                     }
                     // A released player cannot be reused, so the field is cleared.
                     _mediaPlayer.Reset();
@@ -159,7 +159,7 @@ namespace JalreNor.Droid
                 }
             }
             catch { /* ignore */ }
-            BackLog.AddBackLogDebug("MediaImplementation.StopPlaying: end");
+            BackLog.AddDebugBackLog("MediaImplementation.StopPlaying: end");
         }
 
         #region IOnCompletionListener implementation
@@ -170,7 +170,7 @@ namespace JalreNor.Droid
         /// </summary>
         public void OnCompletion(MediaPlayer mp)
         {
-            BackLog.AddBackLogDebug("MediaImplementation.onCompletion: Beginning");
+            BackLog.AddDebugBackLog("MediaImplementation.onCompletion: Beginning");
             try {
                 mp.Reset();
                 mp.Release();
@@ -178,10 +178,10 @@ namespace JalreNor.Droid
             } 
             catch (Java.Lang.Exception ex)
             {
-                BackLog.AddBackLogDebug("MediaImplementation.OnCompletion Exception: " + ex.Message);    
+                BackLog.AddDebugBackLog("MediaImplementation.OnCompletion Exception: " + ex.Message);    
             }
 
-            BackLog.AddBackLogDebug("MediaImplementation.onComplion: end");
+            BackLog.AddDebugBackLog("MediaImplementation.onComplion: end");
         }
         #endregion
     }

@@ -67,6 +67,14 @@ namespace JalreNor
             }
         }
 
+        /// <summary>
+        /// The name the Android head calls for a debug line.
+        /// </summary>
+        public static void AddDebugBackLog(string message)
+        {
+            AddBackLogDebug(message);
+        }
+
         private static void Add(string level, string message)
         {
             var line = $"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff} {level}: {message}";
