@@ -29,11 +29,6 @@ namespace JalreNor
         List<SegmentedControlItem> items = new List<SegmentedControlItem>();
 
         /// <summary>
-        /// Raised whenever SelectedTabIndex changes, by a tap or by a binding.
-        /// </summary>
-        public event EventHandler<SelectedTabIndexEventArgs> SelectedTabIndexChanged;
-
-        /// <summary>
         /// Index of the selected tab; a value that matches no tab leaves every tab unselected.
         /// </summary>
         public int SelectedTabIndex
@@ -109,8 +104,6 @@ namespace JalreNor
             {
                 tab.UpdateTabButtonState(SelectedTabIndex);
             }
-
-            SelectedTabIndexChanged?.Invoke(this, new SelectedTabIndexEventArgs { SelectedTabIndex = SelectedTabIndex });
         }
 
         void UpdateColors()
