@@ -3,8 +3,8 @@ using Xamarin.Forms;
 namespace JalreNor
 {
     /// <summary>
-    /// The keys of GeneralDevicesStyle with smaller values, for displays of at most 600 by 1024
-    /// pixels (UIUtils.IsASmallDevice).
+    /// The keys of GeneralDevicesStyle that the pages use, with smaller values, for displays of at
+    /// most 600 by 1024 pixels (UIUtils.IsASmallDevice).
     /// </summary>
     public partial class SmallDevicesStyle : ResourceDictionary
     {
