@@ -6,7 +6,8 @@ namespace JalreNor
     /// <summary>
     /// The app's strings, read from Resources/AppResources.resx (embedded as
     /// JalreNor.Resources.AppResources.resources). Written by hand in the shape the resx designer
-    /// generates: one static property per key.
+    /// generates, with a static property for each key the code names; {sp:Translate} reads the
+    /// other keys through ResourceManager.
     /// </summary>
     public class AppResources
     {
@@ -39,25 +40,13 @@ namespace JalreNor
 
         public static string AllDays => ResourceManager.GetString("AllDays", Culture);
 
-        public static string AllOff => ResourceManager.GetString("AllOff", Culture);
-
-        public static string AllOn => ResourceManager.GetString("AllOn", Culture);
-
         public static string AllTime => ResourceManager.GetString("AllTime", Culture);
-
-        public static string Assistance => ResourceManager.GetString("Assistance", Culture);
-
-        public static string AutoBrightness => ResourceManager.GetString("AutoBrightness", Culture);
 
         public static string Away => ResourceManager.GetString("Away", Culture);
 
         public static string Blinds => ResourceManager.GetString("Blinds", Culture);
 
-        public static string Brightness => ResourceManager.GetString("Brightness", Culture);
-
         public static string Cancel => ResourceManager.GetString("Cancel", Culture);
-
-        public static string CheckForUpdates => ResourceManager.GetString("CheckForUpdates", Culture);
 
         public static string ChooseMyOwnServer => ResourceManager.GetString("ChooseMyOwnServer", Culture);
 
@@ -65,29 +54,11 @@ namespace JalreNor
 
         public static string Cleaning => ResourceManager.GetString("Cleaning", Culture);
 
-        public static string Contagion => ResourceManager.GetString("Contagion", Culture);
-
-        public static string CurrentTemperatureValue => ResourceManager.GetString("CurrentTemperatureValue", Culture);
-
         public static string Day => ResourceManager.GetString("Day", Culture);
-
-        public static string DebugLogEnabled => ResourceManager.GetString("DebugLogEnabled", Culture);
-
-        public static string DesiredAirValue => ResourceManager.GetString("DesiredAirValue", Culture);
-
-        public static string DesiredTemperatureValue => ResourceManager.GetString("DesiredTemperatureValue", Culture);
 
         public static string DoNotDisturb => ResourceManager.GetString("DoNotDisturb", Culture);
 
         public static string DoWantGuiForZone => ResourceManager.GetString("DoWantGuiForZone", Culture);
-
-        public static string Down => ResourceManager.GetString("Down", Culture);
-
-        public static string DownloadingPercentage => ResourceManager.GetString("DownloadingPercentage", Culture);
-
-        public static string Emergency => ResourceManager.GetString("Emergency", Culture);
-
-        public static string EnterGui => ResourceManager.GetString("EnterGui", Culture);
 
         public static string EnterWSUrl => ResourceManager.GetString("EnterWSUrl", Culture);
 
@@ -96,8 +67,6 @@ namespace JalreNor
         public static string Evening => ResourceManager.GetString("Evening", Culture);
 
         public static string Fail => ResourceManager.GetString("Fail", Culture);
-
-        public static string FailRetryInMins => ResourceManager.GetString("FailRetryInMins", Culture);
 
         public static string Friday => ResourceManager.GetString("Friday", Culture);
 
@@ -111,11 +80,7 @@ namespace JalreNor
 
         public static string Light => ResourceManager.GetString("Light", Culture);
 
-        public static string LoggingIn => ResourceManager.GetString("LoggingIn", Culture);
-
         public static string LoggingOut => ResourceManager.GetString("LoggingOut", Culture);
-
-        public static string LoggingTool => ResourceManager.GetString("LoggingTool", Culture);
 
         public static string LoginFail => ResourceManager.GetString("LoginFail", Culture);
 
@@ -132,8 +97,6 @@ namespace JalreNor
         public static string Night => ResourceManager.GetString("Night", Culture);
 
         public static string NightLight => ResourceManager.GetString("NightLight", Culture);
-
-        public static string NightLightOn => ResourceManager.GetString("NightLightOn", Culture);
 
         public static string No => ResourceManager.GetString("No", Culture);
 
@@ -155,15 +118,11 @@ namespace JalreNor
 
         public static string PastEvents => ResourceManager.GetString("PastEvents", Culture);
 
-        public static string Present => ResourceManager.GetString("Present", Culture);
-
         public static string Reboot => ResourceManager.GetString("Reboot", Culture);
 
         public static string ResetNetwork => ResourceManager.GetString("ResetNetwork", Culture);
 
         public static string ResetToDefaults => ResourceManager.GetString("ResetToDefaults", Culture);
-
-        public static string Return => ResourceManager.GetString("Return", Culture);
 
         public static string RoomSettings => ResourceManager.GetString("RoomSettings", Culture);
 
@@ -175,29 +134,11 @@ namespace JalreNor
 
         public static string SaveLightSceneConfirm => ResourceManager.GetString("SaveLightSceneConfirm", Culture);
 
-        public static string ServerDiscovery => ResourceManager.GetString("ServerDiscovery", Culture);
-
-        public static string SetupPanel => ResourceManager.GetString("SetupPanel", Culture);
-
-        public static string Silent => ResourceManager.GetString("Silent", Culture);
-
-        public static string Sound => ResourceManager.GetString("Sound", Culture);
-
-        public static string Stop => ResourceManager.GetString("Stop", Culture);
-
         public static string Sunday => ResourceManager.GetString("Sunday", Culture);
 
         public static string Thursday => ResourceManager.GetString("Thursday", Culture);
 
-        public static string TiltDown => ResourceManager.GetString("TiltDown", Culture);
-
-        public static string TiltUp => ResourceManager.GetString("TiltUp", Culture);
-
-        public static string TryAgain => ResourceManager.GetString("TryAgain", Culture);
-
         public static string Tuesday => ResourceManager.GetString("Tuesday", Culture);
-
-        public static string Up => ResourceManager.GetString("Up", Culture);
 
         public static string Vacant => ResourceManager.GetString("Vacant", Culture);
 
