@@ -102,25 +102,18 @@ namespace JalreNor.Site
         }
     }
 
-    public class ControllerServer
+    /// <summary>A TCP listener on 127.0.0.1 that serves each client it accepts on its own link.</summary>
+    public abstract class SiteServer
     {
-        private readonly SiteStore _store;
-        private readonly SiteSettings _settings;
         private readonly TcpListener _listener;
         private readonly CancellationTokenSource _stop = new CancellationTokenSource();
 
-        public ConcurrentDictionary<SiteLink, bool> Links { get; } = new ConcurrentDictionary<SiteLink, bool>();
-
-        public ControllerServer(SiteStore store, SiteSettings settings)
+        protected SiteServer(int port)
         {
-            _store = store;
-            _settings = settings;
-            _listener = new TcpListener(IPAddress.Loopback, settings.ControllerPort);
-            store.ObjectChanged += (project, id, line) => Push(Links.Keys, project, line);
+            _listener = new TcpListener(IPAddress.Loopback, port);
         }
 
-        /// <summary>The project this controller belongs to: the first one with a controller.</summary>
-        public Guid ProjectId => _store.Data.Projects.First(p => p.Controllers.Count > 0).ProjectId;
+        public ConcurrentDictionary<SiteLink, bool> Links { get; } = new ConcurrentDictionary<SiteLink, bool>();
 
         public void Start()
         {
@@ -135,7 +128,7 @@ namespace JalreNor.Site
             DropAll();
         }
 
-        /// <summary>Drops every open link, as a controller restart would.</summary>
+        /// <summary>Drops every open link, as a restart of the server would.</summary>
         public void DropAll()
         {
             foreach (var link in Links.Keys)
@@ -143,6 +136,8 @@ namespace JalreNor.Site
                 link.Drop();
             }
         }
+
+        protected abstract Task ServeAsync(TcpClient client);
 
         private async Task AcceptLoopAsync()
         {
@@ -160,8 +155,24 @@ namespace JalreNor.Site
                 _ = ServeAsync(client);
             }
         }
+    }
 
-        private async Task ServeAsync(TcpClient client)
+    public class ControllerServer : SiteServer
+    {
+        private readonly SiteStore _store;
+        private readonly SiteSettings _settings;
+
+        public ControllerServer(SiteStore store, SiteSettings settings) : base(settings.ControllerPort)
+        {
+            _store = store;
+            _settings = settings;
+            store.ObjectChanged += (project, id, line) => Push(Links.Keys, project, line);
+        }
+
+        /// <summary>The project this controller belongs to: the first one with a controller.</summary>
+        public Guid ProjectId => _store.Data.Projects.First(p => p.Controllers.Count > 0).ProjectId;
+
+        protected override async Task ServeAsync(TcpClient client)
         {
             var link = new SiteLink(client, client.GetStream(), Encoding.GetEncoding(1252)) { ProjectId = ProjectId };
             Links[link] = true;

@@ -2,8 +2,6 @@
 // certificate, UTF-8 frames. A plain greeting goes out before TLS; the client's first frame is its
 // token handshake, checked against the web part's tokens. It relays the object commands to the
 // shared store and pushes the project's changes, alarms, events and project changes.
-using System.Collections.Concurrent;
-using System.Net;
 using System.Net.Security;
 using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
@@ -12,22 +10,17 @@ using System.Text.RegularExpressions;
 
 namespace JalreNor.Site
 {
-    public class TrafficServer
+    public class TrafficServer : SiteServer
     {
         private readonly SiteStore _store;
         private readonly SiteSettings _settings;
         private readonly X509Certificate2 _certificate;
-        private readonly TcpListener _listener;
-        private readonly CancellationTokenSource _stop = new CancellationTokenSource();
 
-        public ConcurrentDictionary<SiteLink, bool> Links { get; } = new ConcurrentDictionary<SiteLink, bool>();
-
-        public TrafficServer(SiteStore store, SiteSettings settings, X509Certificate2 certificate)
+        public TrafficServer(SiteStore store, SiteSettings settings, X509Certificate2 certificate) : base(settings.TrafficServerPort)
         {
             _store = store;
             _settings = settings;
             _certificate = certificate;
-            _listener = new TcpListener(IPAddress.Loopback, settings.TrafficServerPort);
             store.ObjectChanged += (project, id, line) => ControllerServer.Push(Links.Keys, project, line);
             store.TrafficMessage += (project, message) => ControllerServer.Push(Links.Keys, project, message);
             store.ClientMessage += (client, message) =>
@@ -39,40 +32,7 @@ namespace JalreNor.Site
             };
         }
 
-        public void Start()
-        {
-            _listener.Start();
-            _ = AcceptLoopAsync();
-        }
-
-        public void Stop()
-        {
-            _stop.Cancel();
-            _listener.Stop();
-            foreach (var link in Links.Keys)
-            {
-                link.Drop();
-            }
-        }
-
-        private async Task AcceptLoopAsync()
-        {
-            while (!_stop.IsCancellationRequested)
-            {
-                TcpClient client;
-                try
-                {
-                    client = await _listener.AcceptTcpClientAsync(_stop.Token);
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                _ = ServeAsync(client);
-            }
-        }
-
-        private async Task ServeAsync(TcpClient client)
+        protected override async Task ServeAsync(TcpClient client)
         {
             SiteLink link = null;
             try
