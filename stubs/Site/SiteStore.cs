@@ -377,14 +377,6 @@ namespace JalreNor.Site
             }
         }
 
-        public bool IsObject(Guid projectId, int id)
-        {
-            lock (Sync)
-            {
-                return _objects.TryGetValue(projectId, out var objects) && objects.ContainsKey(id);
-            }
-        }
-
         /// <summary>
         /// set_value: on an action, runs it with the arguments; on an object, one argument sets its
         /// value and two set slot args[0] to args[1]. A decimal comma is read as a point.

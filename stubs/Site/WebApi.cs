@@ -496,10 +496,7 @@ namespace JalreNor.Site
                 var devices = SiteProjects(store, c.Ids["site"]).SelectMany(p => p.Devices).ToList();
                 return Json(new GetDevicesResponse { Devices = devices, TotalCnt = devices.Count, FilteredCnt = devices.Count });
             });
-            Sync("GET", "v1/sites/{site}/zones", c => Json(new JObject { ["Zones"] = JArray.FromObject(SiteProjects(store, c.Ids["site"]).SelectMany(p => p.Zones).Select(z => new ProjectZone
-            {
-                ZoneId = z.ZoneId, Name = z.Name, ParentZoneId = z.ParentZoneId, DisplayOrder = z.DisplayOrder, DisplayImage = z.DisplayImage,
-            })) }));
+            Sync("GET", "v1/sites/{site}/zones", c => Json(new JObject { ["Zones"] = JArray.FromObject(SiteProjects(store, c.Ids["site"]).SelectMany(p => p.Zones).Select(ZoneItem)) }));
             Sync("GET", "v1/events/active", c => Json(new JObject { ["Alarms"] = JArray.FromObject(store.ProjectsOf(c.Token).SelectMany(p => p.Functions
                 .Where(f => f.ObjectType == nameof(Alarm) && store.Read(p.ProjectId, f.Definition.Value<int>("Id"), 0) is double v && v != 0)
                 .Select(f => new { f.ZoneId, TypeCode = f.Definition.Value<int?>("HealthcareAlarmTypeCode") ?? 0, StateCode = (int)(double)store.Read(p.ProjectId, f.Definition.Value<int>("Id"), 0) }))) }));
@@ -666,6 +663,11 @@ namespace JalreNor.Site
         private static SeedController Controller(SiteStore store, string idOrMac) =>
             store.Data.Projects.SelectMany(p => p.Controllers).FirstOrDefault(k => k.ControllerId.ToString() == idOrMac || SiteStore.NormalizeMac(k.MacAddress) == SiteStore.NormalizeMac(idOrMac));
 
+        private static ProjectZone ZoneItem(SeedZone z) => new ProjectZone
+        {
+            ZoneId = z.ZoneId, Name = z.Name, ParentZoneId = z.ParentZoneId, DisplayOrder = z.DisplayOrder, DisplayImage = z.DisplayImage,
+        };
+
         /// <summary>A project's details; "controllers", "zones", "preferences" and "CustomTiles" in include add those parts.</summary>
         private static GetProjectDetailsResponse Details(SiteStore store, SeedProject p, string include)
         {
@@ -683,10 +685,7 @@ namespace JalreNor.Site
                     ControllerId = k.ControllerId, MacAddress = k.MacAddress, SerialNumber = k.SerialNumber, LocalIp = k.LocalIp, PublicIp = k.PublicIp,
                     TrafficServerHostAddress = k.TrafficServerHostAddress, LicenseExpireTimeLocal = k.LicenseExpireTimeLocal,
                 }).ToList() : null,
-                Zones = parts.Contains("zones") ? p.Zones.Select(z => new ProjectZone
-                {
-                    ZoneId = z.ZoneId, Name = z.Name, ParentZoneId = z.ParentZoneId, DisplayOrder = z.DisplayOrder, DisplayImage = z.DisplayImage,
-                }).ToList() : null,
+                Zones = parts.Contains("zones") ? p.Zones.Select(ZoneItem).ToList() : null,
                 Preferences = parts.Contains("preferences") ? p.Preferences : null,
                 CustomTiles = parts.Contains("customtiles") ? new List<CustomTileDto>() : null,
             };
