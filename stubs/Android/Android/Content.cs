@@ -103,7 +103,6 @@ namespace Android.Content
         public const string ActionView = "android.intent.action.VIEW";
         public const string CategoryLauncher = "android.intent.category.LAUNCHER";
 
-        readonly HashSet<string> _categories = new HashSet<string>();
         readonly Dictionary<string, object> _extras = new Dictionary<string, object>();
 
         public Intent()
@@ -165,15 +164,12 @@ namespace Android.Content
             return this;
         }
 
-        public Intent AddCategory(string category)
-        {
-            _categories.Add(category);
-            return this;
-        }
-
+        /// <summary>
+        /// No intent here carries a category: the host launches by class and the head adds none.
+        /// </summary>
         public bool HasCategory(string category)
         {
-            return _categories.Contains(category);
+            return false;
         }
 
         public Intent PutExtra(string name, int value)

@@ -1,5 +1,5 @@
 // Stand-in for Android.Media (Mono.Android): AudioManager over the stand-in device's music volume,
-// and MediaPlayer, which plays nothing but keeps the state a player has.
+// and MediaPlayer, which plays nothing but keeps whether it plays and loops.
 using Android.Content;
 using Android.StandIn;
 
@@ -44,55 +44,42 @@ namespace Android.Media
         }
     }
 
+    /// <summary>
+    /// Only the music stream is modelled, so the attributes carry nothing.
+    /// </summary>
     public sealed class AudioAttributes : Java.Lang.Object
     {
-        AudioAttributes(Stream legacyStreamType)
+        AudioAttributes()
         {
-            LegacyStreamType = legacyStreamType;
         }
-
-        internal Stream LegacyStreamType { get; }
 
         public class Builder : Java.Lang.Object
         {
-            Stream _stream = Stream.Music;
-
             public Builder SetLegacyStreamType(Stream streamType)
             {
-                _stream = streamType;
                 return this;
             }
 
             public AudioAttributes Build()
             {
-                return new AudioAttributes(_stream);
+                return new AudioAttributes();
             }
         }
     }
 
     /// <summary>
-    /// A player of one raw resource. Live players are in StandInDevice.MediaPlayers; a host ends a
-    /// sound with Complete().
+    /// A player of one raw resource. Live players are in StandInDevice.MediaPlayers; a sound plays
+    /// until it is stopped.
     /// </summary>
     public class MediaPlayer : Java.Lang.Object
     {
-        IOnCompletionListener _completionListener;
-
-        MediaPlayer(int resourceId)
+        MediaPlayer()
         {
-            ResourceId = resourceId;
         }
-
-        /// <summary>
-        /// The raw resource played.
-        /// </summary>
-        public int ResourceId { get; }
 
         public bool IsPlaying { get; private set; }
 
         public bool Looping { get; set; }
-
-        internal AudioAttributes AudioAttributes { get; private set; }
 
         /// <summary>
         /// A player for the raw resource; null for id 0, which names no resource.
@@ -103,19 +90,17 @@ namespace Android.Media
             {
                 return null;
             }
-            var player = new MediaPlayer(resid);
+            var player = new MediaPlayer();
             StandInDevice.PlayerLive(player, true);
             return player;
         }
 
         public void SetAudioAttributes(AudioAttributes attributes)
         {
-            AudioAttributes = attributes;
         }
 
         public void SetOnCompletionListener(IOnCompletionListener listener)
         {
-            _completionListener = listener;
         }
 
         public void Start()
@@ -138,20 +123,6 @@ namespace Android.Media
         {
             IsPlaying = false;
             StandInDevice.PlayerLive(this, false);
-        }
-
-        /// <summary>
-        /// Host side: the sound reaches its end. A looping player starts over; any other stops and
-        /// tells its completion listener.
-        /// </summary>
-        public void Complete()
-        {
-            if (!IsPlaying || Looping)
-            {
-                return;
-            }
-            IsPlaying = false;
-            _completionListener?.OnCompletion(this);
         }
 
         public interface IOnCompletionListener

@@ -1,5 +1,5 @@
 // Stand-in for Android.OS (Mono.Android): battery extras and values, Build over the stand-in
-// device, Bundle, the Download folder name, PowerManager with wake locks, and the uptime clock.
+// device, Bundle, the Download folder name, PowerManager, and the uptime clock.
 using System.Diagnostics;
 using Android.StandIn;
 
@@ -67,7 +67,7 @@ namespace Android.OS
     }
 
     /// <summary>
-    /// Wake locks and sleep act on StandInDevice.ScreenOn and WakeLocksHeld.
+    /// There is no screen to wake or put to sleep: wake locks and sleep only accept the call.
     /// </summary>
     public class PowerManager : Java.Lang.Object
     {
@@ -77,44 +77,25 @@ namespace Android.OS
 
         public WakeLock NewWakeLock(WakeLockFlags levelAndFlags, string tag)
         {
-            return new WakeLock(levelAndFlags);
+            return new WakeLock();
         }
 
         public void GoToSleep(long time)
         {
-            StandInDevice.ScreenOn = false;
         }
 
         public sealed class WakeLock : Java.Lang.Object
         {
-            readonly WakeLockFlags _flags;
-            bool _held;
-
-            internal WakeLock(WakeLockFlags flags)
+            internal WakeLock()
             {
-                _flags = flags;
             }
 
             public void Acquire()
             {
-                if ((_flags & WakeLockFlags.AcquireCausesWakeup) != 0)
-                {
-                    StandInDevice.ScreenOn = true;
-                }
-                if (!_held)
-                {
-                    _held = true;
-                    StandInDevice.WakeLocksHeld++;
-                }
             }
 
             public void Release()
             {
-                if (_held)
-                {
-                    _held = false;
-                    StandInDevice.WakeLocksHeld--;
-                }
             }
         }
     }

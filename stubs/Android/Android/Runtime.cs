@@ -1,5 +1,5 @@
-// Stand-in for Android.Runtime (Mono.Android): the attributes the head and its Resource designer
-// carry, and ResourceIdManager.
+// Stand-in for Android.Runtime (Mono.Android): the attribute the head carries, and
+// ResourceIdManager.
 using System;
 
 namespace Android.Runtime
@@ -7,19 +7,6 @@ namespace Android.Runtime
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
     public sealed class GeneratedEnumAttribute : Attribute
     {
-    }
-
-    [AttributeUsage(AttributeTargets.Assembly)]
-    public sealed class ResourceDesignerAttribute : Attribute
-    {
-        public ResourceDesignerAttribute(string fullName)
-        {
-            FullName = fullName;
-        }
-
-        public string FullName { get; }
-
-        public bool IsApplication { get; set; }
     }
 
     public static class ResourceIdManager

@@ -1,7 +1,6 @@
 // Stand-in for Android.Views, Android.Widget, Android.Text and Android.Animation (Mono.Android):
 // views that keep the properties the head sets (padding, layout parameters, elevation, system UI
 // flags, text) and draw nothing.
-using System.Collections.Generic;
 using Android.Content;
 
 namespace Android.Views
@@ -17,11 +16,7 @@ namespace Android.Views
 
         public int PaddingLeft { get; private set; }
 
-        public int PaddingTop { get; private set; }
-
         public int PaddingRight { get; private set; }
-
-        public int PaddingBottom { get; private set; }
 
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
 
@@ -34,23 +29,21 @@ namespace Android.Views
         public void SetPadding(int left, int top, int right, int bottom)
         {
             PaddingLeft = left;
-            PaddingTop = top;
             PaddingRight = right;
-            PaddingBottom = bottom;
         }
     }
 
     public class ViewGroup : View
     {
-        readonly List<View> _children = new List<View>();
-
         public ViewGroup(Context context) : base(context)
         {
         }
 
+        /// <summary>
+        /// Nothing is drawn, so the child is not kept.
+        /// </summary>
         public void AddView(View child)
         {
-            _children.Add(child);
         }
 
         public class LayoutParams : Java.Lang.Object
@@ -60,13 +53,7 @@ namespace Android.Views
 
             public LayoutParams(int width, int height)
             {
-                Width = width;
-                Height = height;
             }
-
-            public int Width { get; set; }
-
-            public int Height { get; set; }
         }
 
         public class MarginLayoutParams : LayoutParams

@@ -15,33 +15,24 @@ namespace Java.IO
         public string AbsolutePath { get; }
     }
 
-    public abstract class Reader : Java.Lang.Object
+    public class InputStreamReader : Java.Lang.Object
     {
-        internal abstract TextReader Text { get; }
-    }
-
-    public class InputStreamReader : Reader
-    {
-        readonly StreamReader _reader;
-
         public InputStreamReader(Stream @in)
         {
-            _reader = new StreamReader(@in, new UTF8Encoding(false));
+            Text = new StreamReader(@in, new UTF8Encoding(false));
         }
 
-        internal override TextReader Text => _reader;
+        internal TextReader Text { get; }
     }
 
-    public class BufferedReader : Reader
+    public class BufferedReader : Java.Lang.Object
     {
         readonly TextReader _reader;
 
-        public BufferedReader(Reader @in)
+        public BufferedReader(InputStreamReader @in)
         {
             _reader = @in.Text;
         }
-
-        internal override TextReader Text => _reader;
 
         /// <summary>
         /// Reads up to cbuf.Length characters; -1 at the end of the stream.
@@ -58,33 +49,24 @@ namespace Java.IO
         }
     }
 
-    public abstract class Writer : Java.Lang.Object
+    public class OutputStreamWriter : Java.Lang.Object
     {
-        internal abstract TextWriter Text { get; }
-    }
-
-    public class OutputStreamWriter : Writer
-    {
-        readonly StreamWriter _writer;
-
         public OutputStreamWriter(Stream @out)
         {
-            _writer = new StreamWriter(@out, new UTF8Encoding(false));
+            Text = new StreamWriter(@out, new UTF8Encoding(false));
         }
 
-        internal override TextWriter Text => _writer;
+        internal TextWriter Text { get; }
     }
 
-    public class BufferedWriter : Writer
+    public class BufferedWriter : Java.Lang.Object
     {
         readonly TextWriter _writer;
 
-        public BufferedWriter(Writer @out)
+        public BufferedWriter(OutputStreamWriter @out)
         {
             _writer = @out.Text;
         }
-
-        internal override TextWriter Text => _writer;
 
         public void Write(char[] cbuf)
         {

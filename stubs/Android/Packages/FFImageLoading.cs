@@ -1,4 +1,4 @@
-// Stand-in for FFImageLoading's Android part: ImageService.Initialize keeps the configuration,
+// Stand-in for FFImageLoading's Android part: ImageService.Initialize accepts the configuration,
 // CachedImageRenderer.Init has no renderer to register (the stand-in CachedImage is a plain
 // Xamarin.Forms Image), and a marker for the FFImageLoading.Gif namespace the head imports.
 namespace FFImageLoading
@@ -7,11 +7,8 @@ namespace FFImageLoading
     {
         public static ImageService Instance { get; } = new ImageService();
 
-        public Config.Configuration Config { get; private set; }
-
         public void Initialize(Config.Configuration configuration)
         {
-            Config = configuration;
         }
     }
 }

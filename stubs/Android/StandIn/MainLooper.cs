@@ -13,7 +13,6 @@ namespace Android.StandIn
         static readonly List<Message> Queue = new List<Message>();
         static readonly Stopwatch Clock = Stopwatch.StartNew();
         static Thread _thread;
-        static long _sequence;
         static bool _quit;
 
         /// <summary>
@@ -23,7 +22,7 @@ namespace Android.StandIn
 
         /// <summary>
         /// Makes the calling thread the main thread and gives it a SynchronizationContext that posts
-        /// here, so awaits in UI code come back to it. Run and RunPending call it when needed.
+        /// here, so awaits in UI code come back to it. Run calls it when needed.
         /// </summary>
         public static void Prepare()
         {
@@ -50,7 +49,7 @@ namespace Android.StandIn
         {
             lock (Gate)
             {
-                var message = new Message(Clock.Elapsed + delay, ++_sequence, action);
+                var message = new Message(Clock.Elapsed + delay, action);
                 int index = Queue.FindIndex(m => m.Due > message.Due);
                 Queue.Insert(index < 0 ? Queue.Count : index, message);
                 Monitor.PulseAll(Gate);
@@ -58,48 +57,14 @@ namespace Android.StandIn
         }
 
         /// <summary>
-        /// Runs the actions that are due now, in order; actions they post wait for the next call.
-        /// An exception thrown by an action comes out here, as a crash on the UI thread would.
-        /// </summary>
-        public static int RunPending()
-        {
-            Prepare();
-            long last;
-            lock (Gate)
-            {
-                last = _sequence;
-            }
-            int count = 0;
-            while (TryTake(last, out Message message))
-            {
-                message.Action();
-                count++;
-            }
-            return count;
-        }
-
-        /// <summary>
-        /// Runs actions as they fall due until Quit is called.
+        /// Runs actions as they fall due until Quit is called. An exception thrown by an action
+        /// comes out here, as a crash on the UI thread would.
         /// </summary>
         public static void Run()
         {
-            RunUntil(() => false, Timeout.InfiniteTimeSpan);
-        }
-
-        /// <summary>
-        /// Runs actions as they fall due until the condition holds (checked after each action),
-        /// Quit is called or the timeout passes. Returns whether the condition held.
-        /// </summary>
-        public static bool RunUntil(Func<bool> condition, TimeSpan timeout)
-        {
             Prepare();
-            var end = timeout == Timeout.InfiniteTimeSpan ? TimeSpan.MaxValue : Clock.Elapsed + timeout;
             while (true)
             {
-                if (condition())
-                {
-                    return true;
-                }
                 Message message;
                 lock (Gate)
                 {
@@ -108,21 +73,16 @@ namespace Android.StandIn
                         if (_quit)
                         {
                             _quit = false;
-                            return condition();
+                            return;
                         }
                         var now = Clock.Elapsed;
-                        if (now >= end)
-                        {
-                            return condition();
-                        }
                         if (Queue.Count > 0 && Queue[0].Due <= now)
                         {
                             message = Queue[0];
                             Queue.RemoveAt(0);
                             break;
                         }
-                        var wake = Queue.Count > 0 && Queue[0].Due < end ? Queue[0].Due : end;
-                        var wait = wake - now;
+                        var wait = Queue.Count > 0 ? Queue[0].Due - now : Timeout.InfiniteTimeSpan;
                         Monitor.Wait(Gate, wait > TimeSpan.FromMilliseconds(int.MaxValue) ? Timeout.InfiniteTimeSpan : wait);
                     }
                 }
@@ -131,7 +91,7 @@ namespace Android.StandIn
         }
 
         /// <summary>
-        /// Makes Run or RunUntil return after the action in progress.
+        /// Makes Run return after the action in progress.
         /// </summary>
         public static void Quit()
         {
@@ -142,35 +102,15 @@ namespace Android.StandIn
             }
         }
 
-        static bool TryTake(long last, out Message message)
-        {
-            lock (Gate)
-            {
-                var now = Clock.Elapsed;
-                int index = Queue.FindIndex(m => m.Due <= now && m.Sequence <= last);
-                if (index < 0)
-                {
-                    message = null;
-                    return false;
-                }
-                message = Queue[index];
-                Queue.RemoveAt(index);
-                return true;
-            }
-        }
-
         sealed class Message
         {
-            public Message(TimeSpan due, long sequence, Action action)
+            public Message(TimeSpan due, Action action)
             {
                 Due = due;
-                Sequence = sequence;
                 Action = action;
             }
 
             public TimeSpan Due { get; }
-
-            public long Sequence { get; }
 
             public Action Action { get; }
         }

@@ -1,6 +1,6 @@
 // Stand-in for the Android device and its system services' state: package and folders, build
-// values, battery, system settings, permissions, volume, power, the commands run, and the
-// activities, dialogs and media players that are live. A host or test sets the state; the Android
+// values, battery, system settings, permissions, volume, the commands run, and the activities,
+// dialogs and media players that are live. A host or test sets the state; the Android
 // stand-in reads it.
 using System;
 using System.Collections.Generic;
@@ -105,11 +105,6 @@ namespace Android.StandIn
         public static bool GrantPermissionsOnRequest { get; set; }
 
         /// <summary>
-        /// Every permission the app has asked for, in order.
-        /// </summary>
-        public static List<string> RequestedPermissions { get; } = new List<string>();
-
-        /// <summary>
         /// Every intent passed to StartActivity, in order.
         /// </summary>
         public static List<Intent> StartedIntents { get; } = new List<Intent>();
@@ -122,10 +117,6 @@ namespace Android.StandIn
         public static int MusicVolume { get; set; } = 8;
 
         public static int MusicMaxVolume { get; set; } = 15;
-
-        public static bool ScreenOn { get; set; } = true;
-
-        public static int WakeLocksHeld { get; set; }
 
         /// <summary>
         /// What ends the app's process (System.exit); by default this process exits.
@@ -266,7 +257,6 @@ namespace Android.StandIn
         {
             lock (Gate)
             {
-                RequestedPermissions.AddRange(permissions);
                 if (GrantPermissionsOnRequest)
                 {
                     GrantedPermissions.UnionWith(permissions);

@@ -12,11 +12,8 @@ namespace Xamarin.Forms.Platform.Android
     {
         public ElementChangedEventArgs(TElement oldElement, TElement newElement)
         {
-            OldElement = oldElement;
             NewElement = newElement;
         }
-
-        public TElement OldElement { get; }
 
         public TElement NewElement { get; }
     }
