@@ -1,5 +1,5 @@
-// Stand-in for Acr.UserDialogs (shared part): toasts. UserDialogs.Instance may be replaced by a
-// host that shows them; the default only keeps the last toast asked for.
+// Stand-in for Acr.UserDialogs (shared part): toasts. UserDialogs.Instance shows none; it keeps
+// the last toast asked for.
 using System;
 
 namespace Acr.UserDialogs
@@ -11,11 +11,11 @@ namespace Acr.UserDialogs
 
     public static class UserDialogs
     {
-        public static IUserDialogs Instance { get; set; } = new ToastRecorder();
+        public static IUserDialogs Instance { get; } = new ToastRecorder();
     }
 
     /// <summary>
-    /// The default <see cref="UserDialogs.Instance"/>: shows nothing, keeps the last toast.
+    /// <see cref="UserDialogs.Instance"/>: shows nothing, keeps the last toast.
     /// </summary>
     public class ToastRecorder : IUserDialogs
     {
