@@ -1,16 +1,15 @@
-// Stand-in for Xamarin.Essentials DeviceInfo: the device model and operating system version, held
-// as plain static state that a host may set.
+// Stand-in for Xamarin.Essentials DeviceInfo: the device model and operating system version.
 using System;
 
 namespace Xamarin.Essentials
 {
     public static class DeviceInfo
     {
-        public static string Model { get; set; } = "Stand-in";
+        public static string Model { get; } = "Stand-in";
 
         /// <summary>
-        /// The operating system's version; by default that of the machine running the app.
+        /// The operating system's version: that of the machine running the app.
         /// </summary>
-        public static string VersionString { get; set; } = Environment.OSVersion.Version.ToString();
+        public static string VersionString { get; } = Environment.OSVersion.Version.ToString();
     }
 }
