@@ -10,8 +10,8 @@ namespace AndroidX.Core.App
     public static class ActivityCompat
     {
         /// <summary>
-        /// Records the request; the user answers as StandInDevice.GrantPermissionsOnRequest says,
-        /// and the activity hears it on the main looper's next turn.
+        /// The user grants nothing new: the activity hears, on the main looper's next turn, the
+        /// permissions StandInDevice.GrantedPermissions already holds as granted.
         /// </summary>
         public static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
         {

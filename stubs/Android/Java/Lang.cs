@@ -50,7 +50,7 @@ namespace Java.Lang
     {
         public static void Exit(int status)
         {
-            StandInDevice.ProcessExit(status);
+            global::System.Environment.Exit(status);
         }
     }
 

@@ -100,11 +100,6 @@ namespace Android.StandIn
         public static HashSet<string> GrantedPermissions { get; } = new HashSet<string>();
 
         /// <summary>
-        /// How the user answers a permission request: grant all asked, or deny.
-        /// </summary>
-        public static bool GrantPermissionsOnRequest { get; set; }
-
-        /// <summary>
         /// Every intent passed to StartActivity, in order.
         /// </summary>
         public static List<Intent> StartedIntents { get; } = new List<Intent>();
@@ -117,11 +112,6 @@ namespace Android.StandIn
         public static int MusicVolume { get; set; } = 8;
 
         public static int MusicMaxVolume { get; set; } = 15;
-
-        /// <summary>
-        /// What ends the app's process (System.exit); by default this process exits.
-        /// </summary>
-        public static Action<int> ProcessExit { get; set; } = global::System.Environment.Exit;
 
         /// <summary>
         /// Activities created and not yet destroyed, oldest first.
@@ -255,13 +245,6 @@ namespace Android.StandIn
 
         internal static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
         {
-            lock (Gate)
-            {
-                if (GrantPermissionsOnRequest)
-                {
-                    GrantedPermissions.UnionWith(permissions);
-                }
-            }
             var results = permissions
                 .Select(p => GrantedPermissions.Contains(p) ? Content.PM.Permission.Granted : Content.PM.Permission.Denied)
                 .ToArray();
