@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Threading.Tasks;
 using JalreNor.Site;
@@ -143,10 +142,8 @@ namespace JalreNor.Tests
             var token = await Seed.PanelTokenAsync(site);
             await DbHelper.RefreshDbToken(token, Seed.ProjectId, Seed.RoomId, (int)WallPanelType.Inside, true);
             await Panel.LaunchAsync();
-            var lockPage = await Panel.WaitForPageAsync<RoomPanelLockPage>();
+            var settings = await Panel.OpenSettingsAsync(await Panel.WaitForPageAsync<RoomPanelLockPage>());
 
-            await Panel.ExecuteAsync(((BaseViewModel)lockPage.BindingContext).ViewGlobalSettingsCommand);
-            var settings = (GlobalSettingsViewModel)(await Panel.WaitForPageAsync<GlobalSettingsPage>()).BindingContext;
             await Panel.ExecuteAsync(settings.LogOffCommand);
             await Panel.OnMainThread((await Panel.WaitForDialogAsync()).ClickPositive);
 

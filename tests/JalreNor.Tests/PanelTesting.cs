@@ -86,7 +86,14 @@ namespace JalreNor.Tests
         /// </summary>
         public static async Task<GlobalSettingsViewModel> OpenSettingsAsync(JalreNor.Site.SiteHost site)
         {
-            var lockPage = await OpenLockPageAsync<RoomPanelLockPage>(site);
+            return await OpenSettingsAsync(await OpenLockPageAsync<RoomPanelLockPage>(site));
+        }
+
+        /// <summary>
+        /// The global settings page, opened from the lock page shown.
+        /// </summary>
+        public static async Task<GlobalSettingsViewModel> OpenSettingsAsync(Page lockPage)
+        {
             await ExecuteAsync(((BaseViewModel)lockPage.BindingContext).ViewGlobalSettingsCommand);
             return (GlobalSettingsViewModel)(await WaitForPageAsync<GlobalSettingsPage>()).BindingContext;
         }

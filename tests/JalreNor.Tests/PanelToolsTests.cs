@@ -138,9 +138,7 @@ namespace JalreNor.Tests
             // A panel logged in by hand: no device configuration on the Site puts its type back.
             await DbHelper.RefreshDbToken(await Seed.UserTokenAsync(site), Seed.ProjectId, Seed.RoomId, (int)WallPanelType.Inside);
             await Panel.LaunchAsync();
-            var lockPage = await Panel.WaitForPageAsync<RoomPanelLockPage>();
-            await Panel.ExecuteAsync(((BaseViewModel)lockPage.BindingContext).ViewGlobalSettingsCommand);
-            var settings = (GlobalSettingsViewModel)(await Panel.WaitForPageAsync<GlobalSettingsPage>()).BindingContext;
+            var settings = await Panel.OpenSettingsAsync(await Panel.WaitForPageAsync<RoomPanelLockPage>());
             var links = App.Client.ControllerClientManager.Client;
 
             await Panel.OnMainThread(() => settings.PanelTypeInt = 1);
