@@ -198,7 +198,7 @@ namespace JalreNor.Tests
                 await Task.Delay(200);
                 await client.WriteMessageAsync("d_obj 20");
 
-                await Seed.Eventually(() => recorder.Connected > connected && primary.ConnectionState == State.Connected
+                await Seed.Eventually(() => states.Contains(State.Connecting) && recorder.Connected > connected && primary.ConnectionState == State.Connected
                     && client.ConnectionLastState == MultiplexingClientConnectionState.ConnectedBoth);
                 Assert.Contains(State.Connecting, states);
                 // Discovery ran while the controller was down.

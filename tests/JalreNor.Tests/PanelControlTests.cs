@@ -90,6 +90,8 @@ namespace JalreNor.Tests
             await Seed.Eventually(() => panel.IsAssistanceCurrent && StandInDevice.MediaPlayers.Any(p => p.IsPlaying && !p.Looping));
             await Panel.ExecuteAsync(panel.InvokeFunctionCommand, panel.EmergencyFunction.ResetAction);
             await Seed.Eventually(() => panel.IsEmergencyCurrent && StandInDevice.MediaPlayers.Any(p => p.IsPlaying && p.Looping));
+            // Both links carry each change; the controller link's copy of the call must be in before the call ends.
+            await Task.Delay(500);
 
             await Panel.ExecuteAsync(panel.InvokeFunctionCommand, panel.NormalFunction.ResetAction);
             await Panel.WaitForPageAsync<RoomPanelLockPage>();
