@@ -232,7 +232,7 @@ namespace JalreNor.Droid {
 			private Animator() {
 			}
 		}
-		
+
 		public class Layout {
 
 			// aapt resource value: 0x7f030000
@@ -248,7 +248,7 @@ namespace JalreNor.Droid {
 			private Layout() {
 			}
 		}
-		
+
 		public class Raw {
 
 			// aapt resource value: 0x7f040000

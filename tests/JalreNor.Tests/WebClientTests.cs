@@ -76,6 +76,7 @@ namespace JalreNor.Tests
             await using var site = await SiteHost.StartAsync();
             using var web = new WebClient(site.Hostname);
             var (token, project) = await ProjectOfAsync(web, await Seed.UserTokenAsync(site));
+            site.Store.AddProjectEvent(Seed.ProjectId, "Door", "Closed");
             var stored = site.Store.AddProjectEvent(Seed.ProjectId, "Door", "Opened");
 
             await web.UpdatePreferencesAsync(token, project.Id, new ProjectPreferences { LoggingEnabled = true, AdaptiveHeatingEnabled = false });

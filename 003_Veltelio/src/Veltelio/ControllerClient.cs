@@ -190,7 +190,7 @@ namespace Veltelio
         {
             public ConnectMessageEventArgs()
             {
-                
+
             }
         }
 

@@ -24,8 +24,9 @@ namespace Veltelio
 		private static int _listenPort = 9777;
 
 		/// <summary>
-		/// Where "query_ctrl" is sent: the broadcast address on port 9777, unless a run points it
-		/// at one responder (the Site stand-in answers on 127.0.0.1:9778).
+		/// Where "query_ctrl" is sent: by default the broadcast address on port 9777, so that every
+		/// controller on the local network answers; set it to one controller's end point to ask that
+		/// controller alone.
 		/// </summary>
 		public static IPEndPoint QueryEndPoint { get; set; } = new IPEndPoint(IPAddress.Broadcast, _listenPort);
 		static ControllerDiscovery _data = null;

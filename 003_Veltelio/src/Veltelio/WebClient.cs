@@ -1012,7 +1012,7 @@ namespace Veltelio
             var cachedEvents = new List<Event>();
             try
             {
-                var skip = 0;
+                var skip = 1;
                 var take = 100;
                 // The window is the last seven days in UTC with an open end. For example, a call
                 // at 12:00 UTC starts at 12:00 UTC seven days earlier. At most take = 100 events

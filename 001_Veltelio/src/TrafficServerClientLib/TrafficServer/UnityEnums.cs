@@ -158,7 +158,7 @@ namespace Veltelio.UnityWebService.Client {
 }
 
 namespace TrafficServerClientLib.TrafficServer {
-    
+
         public class UnityEnums {
 
             /// <summary>
@@ -203,11 +203,11 @@ namespace TrafficServerClientLib.TrafficServer {
                 ConnectedDevice = 33,
                 TouchV3 = 34,
             }
-            
+
             public enum EventProgressType {
-                
+
                 ZonePresence = 1,
-                
+
                 EventPresence = 2,
             }
     }  
