@@ -30,6 +30,9 @@ namespace JalreNor.Site
 
         public Guid? ClientId { get; set; }
 
+        /// <summary>The file being uploaded on this link: the name fwopen gave, the bytes so far.</summary>
+        public (string Name, List<byte> Bytes) Upload { get; set; }
+
         public async Task SendAsync(string body)
         {
             var bytes = new List<byte> { 0x01 };
@@ -253,6 +256,21 @@ namespace JalreNor.Site
                     {
                         await other.SendAsync(rest.Trim('"'));
                     }
+                    break;
+                // A client's file upload: "fwopen name", "fwrite64 n base64" chunks in order, "fwclose".
+                case "fwopen":
+                    link.Upload = (rest, new List<byte>());
+                    break;
+                case "fwrite64" when link.Upload.Bytes != null && words.Length > 2:
+                    link.Upload.Bytes.AddRange(Convert.FromBase64String(words[2]));
+                    break;
+                case "fwclose" when link.Upload.Name != null:
+                    lock (store.Sync)
+                    {
+                        store.ControllerFiles[link.Upload.Name] = link.Upload.Bytes.ToArray();
+                    }
+                    Console.WriteLine($"Controller: received {link.Upload.Name}, {link.Upload.Bytes.Count} bytes");
+                    link.Upload = default;
                     break;
                 case "d_conf":
                     var controller = store.Project(project).Controllers[0];

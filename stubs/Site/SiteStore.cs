@@ -212,6 +212,8 @@ namespace JalreNor.Site
         public HashSet<Guid> TrialsStarted { get; } = new HashSet<Guid>();
         /// <summary>Support tickets filed, in arrival order.</summary>
         public List<JObject> Tickets { get; } = new List<JObject>();
+        /// <summary>Files the clients uploaded to the controller, by the name fwopen gave.</summary>
+        public Dictionary<string, byte[]> ControllerFiles { get; } = new Dictionary<string, byte[]>();
 
         /// <summary>A controller object changed (project, object id, its SSN line).</summary>
         public event Action<Guid, int, string> ObjectChanged;

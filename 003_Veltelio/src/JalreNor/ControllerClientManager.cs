@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Veltelio;
+using Veltelio.Commands;
 using Veltelio.UnityWebService.Client;
 
 namespace JalreNor
@@ -11,11 +12,13 @@ namespace JalreNor
     /// one multiplexing client that a connection monitor watches. It subscribes the zone's
     /// controller objects from the loaded project, and those the screens add, and asks their state
     /// again whenever a link comes up, since what is sent before a link is connected is dropped.
+    /// The commands the controller sends the panel go to the app's command invoker.
     /// </summary>
     public class ControllerClientManager : IConnectionStateDelegate
     {
         private readonly HashSet<ControllerObject> _subscribedObjects = new HashSet<ControllerObject>();
         private readonly ConnectionStateMonitor _connectionStateMonitor;
+        private readonly ICommandInvoker _commandInvoker;
 
         public ControllerClientManager(string hostname)
         {
@@ -30,6 +33,7 @@ namespace JalreNor
                 ProjectData.Global.Token, zoneId, logger);
             Client = new MultiplexingControllerClient(ClientType.WallPanelG2, trafficServerClient, controllerLogger: logger);
             Client.InitializePrimaryController();
+            _commandInvoker = new AppCommandInvoker(logger, Client);
             _connectionStateMonitor = new ConnectionStateMonitor(Client, this);
             _ = SubscribeAsync(ZoneObjects);
 
@@ -152,6 +156,42 @@ namespace JalreNor
         public Task OnCommandReceived(ControllerClient.CommandEventArgs e)
         {
             BackLog.AddBackLogDebug("Command: " + e.CommandType);
+            switch (e.CommandType)
+            {
+                case CommandType.UpdateProject:
+                    _commandInvoker.OnUpdateProject();
+                    break;
+                case CommandType.UpdatePanelInfo:
+                    _commandInvoker.OnUpdatePanelInfo();
+                    break;
+                case CommandType.UpdateZoneInfo:
+                    _commandInvoker.OnUpdateZoneInfo();
+                    break;
+                case CommandType.QuitApp:
+                    _commandInvoker.OnQuitApp();
+                    break;
+                case CommandType.SendFatalLog:
+                    _commandInvoker.OnSendFatalLog(e.Id, new[] { e.Parameter });
+                    break;
+                case CommandType.DebugLog:
+                    _commandInvoker.OnDebugLog(e.Parameter == "1" || e.Parameter.Equals(bool.TrueString, System.StringComparison.OrdinalIgnoreCase));
+                    break;
+                case CommandType.ShowMessage:
+                    _commandInvoker.OnShowMessage(e.Parameter);
+                    break;
+                case CommandType.LogState:
+                    _commandInvoker.OnLogState(e.Id, new[] { e.Parameter });
+                    break;
+                case CommandType.WriteLogLine:
+                    _commandInvoker.OnWriteLogLine(e.Parameter);
+                    break;
+                case CommandType.GetStatus:
+                    _commandInvoker.OnGetStatus(e.Parameter);
+                    break;
+                case CommandType.UpdateSoftware:
+                    _commandInvoker.OnUpdateSoftware(e.Parameter);
+                    break;
+            }
             return Task.CompletedTask;
         }
 
