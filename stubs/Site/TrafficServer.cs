@@ -1,7 +1,8 @@
 // Stand-in for the traffic server: TLS on 127.0.0.1 (port 3428 by default) with the Site's
 // certificate, UTF-8 frames. A plain greeting goes out before TLS; the client's first frame is its
-// token handshake, checked against the web part's tokens. It relays the object commands to the
-// shared store and pushes the project's changes, alarms, events and project changes.
+// token handshake, checked against the web part's tokens and the project's controller licence. It
+// relays the object commands to the shared store and pushes the project's changes, alarms, events and
+// project changes.
 using System.Net.Security;
 using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
@@ -44,9 +45,10 @@ namespace JalreNor.Site
                 link = new SiteLink(client, tls, Encoding.UTF8);
 
                 var handshake = await link.ReadAsync();
-                if (handshake == null || !Accept(link, handshake))
+                var refusal = handshake == null || !Accept(link, handshake) ? "INVALID-TOKEN" : Expired(link.ProjectId) ? "SUBSCRIPTION-EXPIRED" : null;
+                if (refusal != null)
                 {
-                    await link.SendAsync("login-to " + (Tag(handshake, "mac") ?? ControllerMac(link.ProjectId)) + " INVALID-TOKEN");
+                    await link.SendAsync("login-to " + (Tag(handshake, "mac") ?? ControllerMac(link.ProjectId)) + " " + refusal);
                     // The client closes on this answer; closing first could reset the link before
                     // the answer is read.
                     await Task.WhenAny(DrainAsync(link), Task.Delay(10000));
@@ -108,6 +110,15 @@ namespace JalreNor.Site
             link.ProjectId = project.ProjectId;
             link.ClientId = token.ClientId;
             return true;
+        }
+
+        /// <summary>A controller of the project has a licence that ran out.</summary>
+        private bool Expired(Guid projectId)
+        {
+            lock (_store.Sync)
+            {
+                return _store.Project(projectId).Controllers.Any(c => c.LicenseExpireTimeLocal < DateTime.Now);
+            }
         }
 
         private static async Task DrainAsync(SiteLink link)

@@ -145,6 +145,21 @@ namespace JalreNor.Tests
         }
 
         [Fact]
+        public async Task TrafficServerRefusesAProjectWhoseLicenceRanOut()
+        {
+            await using var site = await SiteHost.StartAsync();
+            var project = await Seed.LoadProjectDataAsync(await Seed.PanelTokenAsync(site));
+            site.Store.Project(Seed.ProjectId).Controllers[0].LicenseExpireTimeLocal = DateTime.Now.AddDays(-1);
+            var expired = 0;
+            ProjectData.Global.SubscriptionExpired += (s, e) => expired++;
+
+            using var ts = new TrafficServerClient(project.Controller.TrafficServerHostAddress, clientType: ClientType.WallPanelG2, zoneId: Seed.RoomId);
+
+            await Seed.Eventually(() => expired == 1 && ts.ConnectionState == State.Reconnecting);
+            Assert.Empty(site.TrafficServer.Links);
+        }
+
+        [Fact]
         public async Task WallPanelIsConnectedOnlyWithBothLinksAndBothAnswerPings()
         {
             await using var site = await SiteHost.StartAsync();
