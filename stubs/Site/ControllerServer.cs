@@ -239,6 +239,12 @@ namespace JalreNor.Site
                         await link.SendAsync("err: new_state " + rest);
                     }
                     break;
+                case "set_mtimer":
+                    if (!hasId || !store.SetTimerSlot(project, id, words.Skip(2).ToArray()))
+                    {
+                        await link.SendAsync("err: set_mtimer " + rest);
+                    }
+                    break;
                 case "set_enable":
                     if (!hasId || words.Length < 3 || !store.SetEnable(project, id, words[2] != "0"))
                     {

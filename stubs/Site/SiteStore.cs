@@ -362,7 +362,10 @@ namespace JalreNor.Site
 
         public static string Number(double value) => value.ToString("0.0###########", CultureInfo.InvariantCulture);
 
-        /// <summary>"SSN id name type enabled state values", numbers always with a decimal point.</summary>
+        /// <summary>
+        /// "SSN id name type enabled state values", numbers with a decimal point; a timer's (a
+        /// scheduler's) as hex integers: its layout 7, then one packed slot each.
+        /// </summary>
         public string StateLine(Guid projectId, int id)
         {
             lock (Sync)
@@ -371,7 +374,8 @@ namespace JalreNor.Site
                 {
                     return null;
                 }
-                var values = o.Values.Select(v => v is double d ? Number(d) : "\"" + v + "\"");
+                var timer = o.Type == (int)ControllerObjectType.Timer;
+                var values = o.Values.Select(v => v is double d ? timer ? ((int)d).ToString("X", CultureInfo.InvariantCulture) : Number(d) : "\"" + v + "\"");
                 return string.Join(" ", new[] { "SSN", id.ToString(CultureInfo.InvariantCulture), o.Name, o.Type.ToString(CultureInfo.InvariantCulture),
                     o.Enabled ? "1" : "0", o.State.ToString(CultureInfo.InvariantCulture) }.Concat(values));
             }
@@ -403,6 +407,17 @@ namespace JalreNor.Site
                 return RunAction(projectId, id, new object[0]);
             }
             return Change(projectId, id, o => o.State = state);
+        }
+
+        /// <summary>
+        /// set_mtimer: writes slot (0-based) of a scheduler from occupied, mode, weekdays and minutes
+        /// after midnight, packed as weekdays, minutes, mode and occupied from the high bits down.
+        /// </summary>
+        public bool SetTimerSlot(Guid projectId, int id, string[] args)
+        {
+            var n = args.Select(a => int.TryParse(a, NumberStyles.Integer, CultureInfo.InvariantCulture, out var i) ? i : (int?)null).ToArray();
+            return n.Length == 5 && n.All(i => i != null) && n[0] >= 0
+                && Write(projectId, id, n[0].Value + 1, (double)(n[3].Value << 20 | (n[4].Value & 0xFFF) << 8 | (n[2].Value & 0xF) << 4 | (n[1].Value & 0xF)));
         }
 
         public bool SetEnable(Guid projectId, int id, bool enabled) => Change(projectId, id, o => o.Enabled = enabled);

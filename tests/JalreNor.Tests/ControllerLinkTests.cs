@@ -94,6 +94,22 @@ namespace JalreNor.Tests
         }
 
         [Fact]
+        public async Task SchedulerSlotsComeFromTheControllerAndASetSlotComesBack()
+        {
+            await using var site = await SiteHost.StartAsync();
+            var scheduler = (await LoadRoomAsync(site)).OfType<LightScheduler>().Single();
+            using var client = NewControllerClient();
+            await SubscribeAsync(client, new[] { scheduler });
+            var slot = scheduler.Slots[1];
+            Assert.Equal(((WeekDays)127, TimeSpan.FromHours(22), RoomLightModusType.Night, true), (slot.WeekDays.Value, slot.TimeOfDay.Value, slot.RoomLightModusType.Value, slot.IsOccupied.Value));
+
+            await scheduler.SetSlotAsync(slot, RoomLightModusType.Dimmed, WeekDays.Saturday | WeekDays.Sunday, new TimeSpan(23, 15, 0), false);
+
+            await Seed.Eventually(() => slot.TimeOfDay == new TimeSpan(23, 15, 0));
+            Assert.Equal((WeekDays.Saturday | WeekDays.Sunday, RoomLightModusType.Dimmed, false), (slot.WeekDays.Value, slot.RoomLightModusType.Value, slot.IsOccupied.Value));
+        }
+
+        [Fact]
         public async Task ClientBuiltWithAParserClassParsesThroughIt()
         {
             await using var site = await SiteHost.StartAsync();

@@ -44,7 +44,7 @@ namespace JalreNor.Tests
             Assert.Equal("Solbakken", before.Zone.Name);
             Assert.Same(before.Zone, room.Parent);
             Assert.Equal(new[] { "Room 101", "Room 102", "favorite" }, before.Zone.Children.Select(z => z.Name));
-            Assert.Equal(17, room.ControllerObjects.Count());
+            Assert.Equal(21, room.ControllerObjects.Count());
             Assert.Equal("Room 101 camera", room.Cameras.Single().Name);
             Assert.Null(before.Preferences.LoggingEnabled);
             Assert.NotSame(before, data.Project);

@@ -27,7 +27,8 @@ namespace JalreNor.Tests
             Assert.Equal(Seed.ProjectId, project.Id);
             Assert.Equal("127.0.0.1", project.Controller.PublicIp);
             Assert.Equal(new[] { "OnOffSwitch", "Dimmer", "Blinds", "Thermostat", "ThermostatModus", "ThermostatModusSettings", "RoomState", "Alarm",
-                    "RoomLightModus", "AirFlowModus", "Alarm", "Alarm", "Alarm", "Alarm", "DefaultSetting", "Alarm", "Alarm" },
+                    "RoomLightModus", "AirFlowModus", "Alarm", "Alarm", "Alarm", "Alarm", "DefaultSetting", "Alarm", "Alarm",
+                    "LightScheduler", "ThermostatScheduler", "UniversalScheduler", "UBlindsScheduler" },
                 project.Zones[Seed.RoomId].ControllerObjects.Select(o => o.GetType().Name));
             Assert.Equal(new[] { AlarmType.PatientSignalAlarmState, AlarmType.PatientSignalAlarmPresent, AlarmType.PatientSignalAlarmNormal,
                     AlarmType.PatientSignalAlarmAssistance, AlarmType.PatientSignalAlarmEmergency, AlarmType.NormalAlarmState, AlarmType.NormalAlarmState },
