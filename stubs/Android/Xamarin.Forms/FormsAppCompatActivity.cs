@@ -1,10 +1,13 @@
 // Stand-in for Xamarin.Forms' Android activity (Xamarin.Forms.Platform.Android.FormsAppCompatActivity):
 // LoadApplication makes the app current and starts it; the activity's resume and pause send the
 // app's resume and sleep; and, in place of the native page renderers, a presenter sends the
-// shown pages' Appearing and Disappearing and answers alerts, action sheets and prompts with
-// stand-in AlertDialogs.
+// shown pages' Appearing and Disappearing, makes the head's registered renderers for the shown
+// elements and the item views of CollectionViews, and answers alerts, action sheets and prompts
+// with stand-in AlertDialogs.
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using Android.StandIn;
@@ -188,7 +191,7 @@ namespace Xamarin.Forms.Platform.Android
 
         /// <summary>
         /// What a page's renderers do for layout: every element of the page, and each one added
-        /// later, counts as rendered, and the page is laid out on the screen.
+        /// later, is rendered, and the page is laid out on the screen.
         /// </summary>
         void Render(Page page)
         {
@@ -199,11 +202,25 @@ namespace Xamarin.Forms.Platform.Android
             page.Layout(screen);
         }
 
-        static void Enable(Element element)
+        /// <summary>
+        /// The first time an element is rendered it counts as rendered, gets the renderer the head
+        /// registers for its type (ExportRenderer), attached with SetElement, and, for an items
+        /// view, a view for each of its items.
+        /// </summary>
+        void Enable(Element element)
         {
-            if (element is VisualElement visual)
+            if (element is VisualElement visual && !visual.IsPlatformEnabled)
             {
                 visual.IsPlatformEnabled = true;
+                var renderer = Registrar.Registered.GetHandlerType(element.GetType());
+                if (renderer != null)
+                {
+                    ((IVisualElementRenderer)Activator.CreateInstance(renderer, _activity)).SetElement(visual);
+                }
+                if (element is ItemsView itemsView)
+                {
+                    new ItemViews(itemsView, _activity, Enable);
+                }
             }
             foreach (var child in ((IElementController)element).LogicalChildren)
             {
@@ -211,7 +228,7 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        static void OnDescendantAdded(object sender, ElementEventArgs e)
+        void OnDescendantAdded(object sender, ElementEventArgs e)
         {
             Enable(e.Element);
         }
@@ -381,6 +398,85 @@ namespace Xamarin.Forms.Platform.Android
                 dialog.DismissEvent += (s, e) => dismissed();
                 dialog.Show();
             });
+        }
+    }
+
+    /// <summary>
+    /// What a CollectionView's renderer does: a view for each group header and item, made from
+    /// its template with the group or item as binding context and added as the items view's
+    /// logical child, made again when the items change.
+    /// </summary>
+    sealed class ItemViews
+    {
+        readonly ItemsView _itemsView;
+        readonly global::Android.App.Activity _activity;
+        readonly Action<Element> _render;
+        readonly List<Element> _views = new List<Element>();
+        readonly List<INotifyCollectionChanged> _observed = new List<INotifyCollectionChanged>();
+
+        public ItemViews(ItemsView itemsView, global::Android.App.Activity activity, Action<Element> render)
+        {
+            _itemsView = itemsView;
+            _activity = activity;
+            _render = render;
+            itemsView.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == ItemsView.ItemsSourceProperty.PropertyName)
+                {
+                    _activity.RunOnUiThread(Remake);
+                }
+            };
+            Remake();
+        }
+
+        void Remake()
+        {
+            _observed.ForEach(items => items.CollectionChanged -= OnCollectionChanged);
+            _observed.Clear();
+            _views.ForEach(_itemsView.RemoveLogicalChild);
+            _views.Clear();
+            var grouped = (_itemsView as GroupableItemsView)?.IsGrouped == true;
+            foreach (var item in Observe(_itemsView.ItemsSource))
+            {
+                if (grouped)
+                {
+                    Add(((GroupableItemsView)_itemsView).GroupHeaderTemplate, item);
+                    foreach (var member in Observe(item as IEnumerable))
+                    {
+                        Add(_itemsView.ItemTemplate, member);
+                    }
+                }
+                else
+                {
+                    Add(_itemsView.ItemTemplate, item);
+                }
+            }
+        }
+
+        IEnumerable Observe(IEnumerable items)
+        {
+            if (items is INotifyCollectionChanged observed)
+            {
+                observed.CollectionChanged += OnCollectionChanged;
+                _observed.Add(observed);
+            }
+            return items ?? new object[0];
+        }
+
+        void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            _activity.RunOnUiThread(Remake);
+        }
+
+        void Add(DataTemplate template, object item)
+        {
+            if (template?.CreateContent(item, _itemsView) is Element view)
+            {
+                view.BindingContext = item;
+                _itemsView.AddLogicalChild(view);
+                _views.Add(view);
+                _render(view);
+            }
         }
     }
 }

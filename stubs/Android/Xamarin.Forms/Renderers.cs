@@ -1,13 +1,18 @@
 // Stand-in for the Xamarin.Forms Android renderer bases the head derives from
-// (Xamarin.Forms.Platform.Android: ElementChangedEventArgs, SliderRenderer; .AppCompat:
-// FrameRenderer). No renderer is made for a page; a host or test attaches one to an element with
-// SetElement.
+// (Xamarin.Forms.Platform.Android: IVisualElementRenderer, ElementChangedEventArgs, SliderRenderer;
+// .AppCompat: FrameRenderer). The platform (FormsAppCompatActivity) makes the renderer registered
+// for a shown element's type and attaches it with SetElement.
 using System;
 using System.ComponentModel;
 using AndroidX.CardView.Widget;
 
 namespace Xamarin.Forms.Platform.Android
 {
+    public interface IVisualElementRenderer
+    {
+        void SetElement(VisualElement element);
+    }
+
     public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
     {
         public ElementChangedEventArgs(TElement oldElement, TElement newElement)
@@ -18,7 +23,7 @@ namespace Xamarin.Forms.Platform.Android
         public TElement NewElement { get; }
     }
 
-    public class SliderRenderer : global::Android.Views.ViewGroup
+    public class SliderRenderer : global::Android.Views.ViewGroup, IVisualElementRenderer
     {
         public SliderRenderer(global::Android.Content.Context context) : base(context)
         {
@@ -41,6 +46,8 @@ namespace Xamarin.Forms.Platform.Android
             OnElementChanged(new ElementChangedEventArgs<Slider>(oldElement, element));
         }
 
+        void IVisualElementRenderer.SetElement(VisualElement element) => SetElement((Slider)element);
+
         protected virtual void OnElementChanged(ElementChangedEventArgs<Slider> e)
         {
             if (e.NewElement != null && Control == null)
@@ -56,7 +63,7 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
     /// <summary>
     /// The renderer is the CardView itself.
     /// </summary>
-    public class FrameRenderer : CardView
+    public class FrameRenderer : CardView, IVisualElementRenderer
     {
         public FrameRenderer(global::Android.Content.Context context) : base(context)
         {
@@ -84,6 +91,8 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
                 element.PropertyChanged += OnElementPropertyChanged;
             }
         }
+
+        void IVisualElementRenderer.SetElement(VisualElement element) => SetElement((Frame)element);
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<Frame> e)
         {
