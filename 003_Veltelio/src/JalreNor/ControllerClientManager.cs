@@ -174,7 +174,7 @@ namespace JalreNor
                     _commandInvoker.OnSendFatalLog(e.Id, new[] { e.Parameter });
                     break;
                 case CommandType.DebugLog:
-                    _commandInvoker.OnDebugLog(e.Parameter == "1" || e.Parameter.Equals(bool.TrueString, System.StringComparison.OrdinalIgnoreCase));
+                    _commandInvoker.OnDebugLog(e.Parameter == "1");
                     break;
                 case CommandType.ShowMessage:
                     _commandInvoker.OnShowMessage(e.Parameter);
