@@ -297,7 +297,7 @@ namespace JalreNor
 				AppClient.ZoneInfoChanged += Client_ZoneInfoChanged;
 			}
 
-			SetImageByPanelState();
+			Client_ZoneInfoChanged();
 		}
 
 		// Unsubscribing to the event ZoneInfoChanged
