@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -34,7 +33,7 @@ namespace JalreNor.Tests
             await Seed.Eventually(() => site.Store.ControllerFiles.Count == 1);
             var file = site.Store.ControllerFiles.Single();
             Assert.StartsWith("/tmp/touch_020000000001_", file.Key);
-            Assert.Equal("Panel stopped" + Environment.NewLine, Encoding.ASCII.GetString(file.Value));
+            Assert.Contains(" INFO: Connecting zone ", Encoding.ASCII.GetString(file.Value));
 
             await Send("UpdateProject 1");
             await Seed.Eventually(() => App.Client != first && App.Client?.ControllerClientManager?.Client.ConnectionLastState == MultiplexingClientConnectionState.ConnectedBoth);

@@ -171,7 +171,7 @@ namespace JalreNor
                     _commandInvoker.OnQuitApp();
                     break;
                 case CommandType.SendFatalLog:
-                    _commandInvoker.OnSendFatalLog(e.Id, new[] { e.Parameter });
+                    _commandInvoker.OnSendFatalLog(e.Id, BackLog.BackLogList.ToArray());
                     break;
                 case CommandType.DebugLog:
                     _commandInvoker.OnDebugLog(e.Parameter == "1");
@@ -180,7 +180,7 @@ namespace JalreNor
                     _commandInvoker.OnShowMessage(e.Parameter);
                     break;
                 case CommandType.LogState:
-                    _commandInvoker.OnLogState(e.Id, new[] { e.Parameter });
+                    _commandInvoker.OnLogState(e.Id, BackLog.BackLogList.ToArray());
                     break;
                 case CommandType.WriteLogLine:
                     _commandInvoker.OnWriteLogLine(e.Parameter);
