@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Veltelio;
 using Veltelio.Commands;
 using Veltelio.UnityWebService.Client;
+using Xamarin.Forms;
 
 namespace JalreNor
 {
@@ -106,11 +107,12 @@ namespace JalreNor
 
         /// <summary>
         /// The project or the panel's configuration changed: the app starts again from the splash
-        /// page, keeping the saved login.
+        /// page, keeping the saved login. The clean-up runs on the main thread, so it cannot run in
+        /// the middle of a page's start.
         /// </summary>
         public void RehashingCompleted()
         {
-            _ = App.CleanAppVars(false, true);
+            Device.BeginInvokeOnMainThread(() => _ = App.CleanAppVars(false, true));
         }
 
         private void OnRehashingCompleted(object sender, ProjectModifiedEventArgs e)
