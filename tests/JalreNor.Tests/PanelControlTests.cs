@@ -166,7 +166,9 @@ namespace JalreNor.Tests
             await using var site = await SiteHost.StartAsync();
             var room = (RoomLockViewModel)(await Panel.OpenLockPageAsync<RoomPanelLockPage>(site)).BindingContext;
             var heat = room.CustomizeHeatViewModel;
-            await Seed.Eventually(() => heat.TargetTempValue == 21.0 && heat.CurrentTempValue == 20.4);
+            await Seed.Eventually(() => heat.SliderValue == 21.0);
+            Push(site, HeatSettings, 22.0);
+            await Seed.Eventually(() => heat.SliderValue == 22.0);
 
             await Panel.ExecuteAsync(heat.ChangeThermostatModusStatusCommand, 1);
             await Seed.Eventually(() => heat.SliderValue == 17.0 && heat.TargetTempValue == 17.0);

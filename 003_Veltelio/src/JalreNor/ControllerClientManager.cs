@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -20,6 +21,7 @@ namespace JalreNor
         private readonly HashSet<ControllerObject> _subscribedObjects = new HashSet<ControllerObject>();
         private readonly ConnectionStateMonitor _connectionStateMonitor;
         private readonly ICommandInvoker _commandInvoker;
+        private Task _registering = Task.CompletedTask;
 
         public ControllerClientManager(string hostname)
         {
@@ -93,8 +95,17 @@ namespace JalreNor
             lock (_subscribedObjects)
             {
                 _subscribedObjects.UnionWith(added);
+                return Register(() => Client.RegisterAndSubscribeToObjectsAsync(added));
             }
-            return Client.RegisterAndSubscribeToObjectsAsync(added);
+        }
+
+        /// <summary>
+        /// Runs the registrations one after another on the thread pool, since the client's sets of
+        /// objects take one writer at a time. Called under the lock of the subscribed objects.
+        /// </summary>
+        private Task Register(Func<Task> registration)
+        {
+            return _registering = _registering.ContinueWith(_ => registration(), TaskScheduler.Default).Unwrap();
         }
 
         public void Unsubscribe()
@@ -126,13 +137,19 @@ namespace JalreNor
 
         public void OnConnected()
         {
-            List<ControllerObject> objects;
             lock (_subscribedObjects)
             {
-                objects = _subscribedObjects.ToList();
+                var objects = _subscribedObjects.ToList();
+                // Each object's state is asked again without emptying the client's sets, which the
+                // other link may be reading.
+                _ = Register(async () =>
+                {
+                    foreach (var controllerObject in objects)
+                    {
+                        await Client.RegisterAndSubscribeToObjectAsync(controllerObject);
+                    }
+                });
             }
-            Client.UnsubscribeAll();
-            _ = Client.RegisterAndSubscribeToObjectsAsync(objects);
         }
 
         public void OnInvalidToken()

@@ -217,7 +217,11 @@ namespace JalreNor {
             TargetTempValue = Thermostat.TargetTemperature;
         }
 
+        /// <summary>
+        /// New stored temperatures show on the slider for the current mode.
+        /// </summary>
         void ThermostatModusSettings_Update(object sender, Veltelio.UpdateEventArgs e) {
+            ThermostatModus_Update(sender, e);
         }
 
         /// <summary>
