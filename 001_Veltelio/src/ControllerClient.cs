@@ -495,10 +495,12 @@ namespace Veltelio
                         new Exception("Ping Timeout! From: " + GetHashCode().ToString()));
                 });
 
-                // Subscribed only when the timeout timer is first created, so the handler is never
-                // added twice.
-                PingReply += ResetPingTimer;
             }
+
+            // Removed first so the handler is never added twice, and added again after
+            // DisconnectPinging unhooked it.
+            PingReply -= ResetPingTimer;
+            PingReply += ResetPingTimer;
 
             ResetPingTimer(TimeSpan.Zero);
         }
@@ -517,8 +519,7 @@ namespace Veltelio
         }
 
         /// <summary>
-        /// Unlike StopPinging, also unhooks the pong handler; StartPinging will not resubscribe it,
-        /// because the timeout timer already exists.
+        /// Unlike StopPinging, also unhooks the pong handler; StartPinging subscribes it again.
         /// </summary>
         protected virtual void DisconnectPinging()
         {
@@ -765,6 +766,7 @@ namespace Veltelio
             catch (Exception e)
             {
                 ControllerLogger?.LogException(e, "TS client failed to write message to server");
+                throw;
             }
             finally
             {
