@@ -268,9 +268,9 @@ namespace Veltelio
 													}
 													else if (controllerObject2.Type == ControllerObjectType.MemoryString)
 													{
-														object[] obj6 = TryParseIt(value.Split(' ').Skip(6).ToArray());
+														object[] obj6 = value.Split(' ').Skip(6).ToArray();
 														// MemoryString joins the tokens back into a single
-														// string, so a double-parsed "5" comes back as "5".
+														// string, keeping each token's text as received.
 														controllerObject2.Set(name2, controllerObjectType2, enabled2, state2, controllerObject2.DataState & ~ControllerObjectDataState.ExtraMemoryStringValues, string.Join(" ", obj6));
 														isSet = true;
 													}
@@ -315,6 +315,10 @@ namespace Veltelio
 														controllerObject2.Set(name2, controllerObjectType2, enabled2, state2, controllerObject2.DataState & ~ControllerObjectDataState.ExtraMemoryStringValues, results.ToArray());
 														isSet = true;
 													}
+												}
+												else if (id4 == -1 && (value.Substring(num + 1)).TryParseInvariantInt(out id3))
+												{
+													state2 = id3;
 												}
 											}
 										}
@@ -518,6 +522,10 @@ namespace Veltelio
 														controllerObject3.Set(name3, controllerObjectType3, enabled3, state3, controllerObject3.DataState & ~ControllerObjectDataState.Requested | ControllerObjectDataState.Received, list7.ToArray());
 														isSet = true;
 													}
+												}
+												else if ((value.Substring(num + 1)).TryParseInvariantInt(out id3))
+												{
+													state3 = id3;
 												}
 											}
 										}
