@@ -70,8 +70,10 @@ namespace Veltelio.Util
         public async Task<int> ReadAsync(byte[] buffer, int offset, int count, CancellationToken cancel)
         {
             // Linked so that disposal stops an in-flight read as well as the caller's token.
-            var linkedToken = CancellationTokenSource.CreateLinkedTokenSource(_cancel.Token, cancel);
-            return await _stream.ReadAsync(buffer, offset, count, linkedToken.Token);
+            using(var linkedToken = CancellationTokenSource.CreateLinkedTokenSource(_cancel.Token, cancel))
+            {
+                return await _stream.ReadAsync(buffer, offset, count, linkedToken.Token);
+            }
         }
 
         /// <summary>
