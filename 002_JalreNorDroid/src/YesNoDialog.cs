@@ -18,6 +18,7 @@ namespace JalreNor.Droid
         AlertDialog.Builder _alertDialogBuilder;
         AlertDialog _alertDialog;
         bool _notDismissedByUser;
+        System.Action _pendingDismissedByUser;
 
         public YesNoDialog()
         {
@@ -66,6 +67,10 @@ namespace JalreNor.Droid
                 if (activity.IsFinishing || activity.IsDestroyed)
                     return;
                 _alertDialog = _alertDialogBuilder.Create();
+                var pending = _pendingDismissedByUser;
+                _pendingDismissedByUser = null;
+                if (pending != null)
+                    OnDismissedByUser(pending);
                 Utils.ShowDialog(activity, _alertDialog);
             });
         }
@@ -76,11 +81,16 @@ namespace JalreNor.Droid
         }
 
         /// <summary>
-        /// Needs _alertDialog, which Show assigns later on the UI thread. Calling this right after
-        /// Show can still find it null.
+        /// Needs _alertDialog, which Show assigns later on the UI thread. While it is still null,
+        /// the action is kept and attached once Show creates the dialog.
         /// </summary>
         public void OnDismissedByUser(System.Action action)
         {
+            if (_alertDialog == null)
+            {
+                _pendingDismissedByUser += action;
+                return;
+            }
             _alertDialog.DismissEvent += delegate {
                 if (!_notDismissedByUser)
                 {
