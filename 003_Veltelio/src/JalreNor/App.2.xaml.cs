@@ -85,8 +85,8 @@ namespace JalreNor
                     //Setup first screen
                     InitialPage();
 
-                    // Thread.Sleep blocks the calling thread for a second, and HasNetwork below
-                    // can block it longer; this runs from the App constructor.
+                    // Thread.Sleep blocks the calling thread for a second; HasNetwork below
+                    // rechecks on a timer without blocking. This runs from the App constructor.
                     Thread.Sleep(1000);
                     HasNetwork();
 
@@ -137,9 +137,8 @@ namespace JalreNor
                 {
                     var accessToken = new Models.Authentication.AccessToken();
 
-                    // The login repeats with no delay or limit until a RequestId comes back, so a
-                    // server that never answers keeps this thread here.
-                    while (accessToken?.RequestId == null)
+                    // The login is tried once; without a RequestId the main page still opens.
+                    if (accessToken?.RequestId == null)
                     {
                         // Validate update server
                         accessToken = Task.Run(CurrentUserAPI.LoginAsync).Result;
@@ -184,6 +183,7 @@ namespace JalreNor
             catch(Exception ex)
             {
                 JalreNorSupport.Log("JalreNor", "Erro InitialPage: " + ex.Message);
+                StartMainPage();
             }
         }
 
@@ -218,8 +218,7 @@ namespace JalreNor
         }
 
         /// <summary>
-        /// Calls itself every 2.5 s until internet is present, so a long outage deepens the stack
-        /// and blocks the caller.
+        /// Rechecks every 2.5 s on a timer until internet is present, without blocking the caller.
         /// </summary>
         public void HasNetwork()
         {
@@ -233,8 +232,11 @@ namespace JalreNor
                 else
                 {
                     JalreNorSupport.Log("JalreNor", "Aguardando Conexão! ", false);
-                    Thread.Sleep(2500);
-                    HasNetwork();
+                    Device.StartTimer(TimeSpan.FromMilliseconds(2500), () =>
+                    {
+                        HasNetwork();
+                        return false;
+                    });
                 }
             }
             catch (Exception ex)
