@@ -127,12 +127,13 @@ namespace JalreNor
                     }
                 }
 
-                // IsError is cleared only on success. An exception leaves IsError and Items as
-                // they were.
+                // IsError is cleared only on success. An exception sets IsError and leaves Items
+                // as they were.
                 this.IsError = false;
             }
             catch (Exception)
             {
+                this.IsError = true;
             }
             finally
             {
