@@ -211,7 +211,9 @@ namespace JalreNor {
         void AirFlow_Update(object sender, Veltelio.UpdateEventArgs e) {
             SliderValue = AirFlowModus.State;
             // This undoes the +2 offset used when sending: raw status 3 shows as selector index 1.
-            AirFlowModusStatusInt = ((int)AirFlowModus.AirFlow.Status) - 2;
+            if (AirFlowModus.AirFlow != null) {
+                AirFlowModusStatusInt = ((int)AirFlowModus.AirFlow.Status) - 2;
+            }
         }
 
         #endregion
