@@ -230,7 +230,7 @@ namespace JalreNor {
         /// temperature puts the slider at MinValue.
         /// </summary>
         void ThermostatModus_Update(object sender, Veltelio.UpdateEventArgs e) {
-            var thermostatModus = ThermostatModusSettings.ThermostatModus.Status;
+            var thermostatModus = ThermostatModusSettings.ThermostatModus?.Status;
 
             if(thermostatModus == Veltelio.ThermostatModusType.Comfort) {
                
@@ -271,7 +271,9 @@ namespace JalreNor {
                 ThermostatModusSettings_Update(null, null);
                 ThermostatModus_Update(null, null);
                 ThermostatModusSettings.Update += ThermostatModusSettings_Update;
-                ThermostatModusSettings.ThermostatModus.Update += ThermostatModus_Update;
+                if (ThermostatModusSettings.ThermostatModus != null) {
+                    ThermostatModusSettings.ThermostatModus.Update += ThermostatModus_Update;
+                }
             }
         }
 
@@ -286,7 +288,9 @@ namespace JalreNor {
 
             if (ThermostatModusSettings != null) {
                 ThermostatModusSettings.Update -= ThermostatModusSettings_Update;
-                ThermostatModusSettings.ThermostatModus.Update -= ThermostatModus_Update;
+                if (ThermostatModusSettings.ThermostatModus != null) {
+                    ThermostatModusSettings.ThermostatModus.Update -= ThermostatModus_Update;
+                }
             }
 
             base.Stop();
