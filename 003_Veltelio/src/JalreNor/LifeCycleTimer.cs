@@ -41,7 +41,18 @@ namespace JalreNor
                     while (!token.IsCancellationRequested)
                     {
                         // Any open modal page is closed at the start of each alarm cycle.
-                        Task.Run(Application.Current.MainPage.Navigation.PopModalAsync);
+                        Device.BeginInvokeOnMainThread(async () =>
+                        {
+                            try
+                            {
+                                if (Application.Current.MainPage.Navigation.ModalStack.Count > 0)
+                                    await Application.Current.MainPage.Navigation.PopModalAsync();
+                            }
+                            catch (Exception ex)
+                            {
+                                JalreNorSupport.Log("LifeCycleTimer", ex.Message);
+                            }
+                        });
 
                         var trigger = Task.Run(Alarms.LoadAlarmListAsync).Result;
 
