@@ -46,6 +46,13 @@ namespace JalreNor
                 {
                     return;
                 }
+                if (IsLoading)
+                {
+                    // The command drops a toggle made while a request is in flight, so keep the
+                    // current state and let the binding read it back.
+                    OnPropertyChanged("Value");
+                    return;
+                }
                 _value = value;
                 // Setting Value from the UI sends the new state to the device through the command.
                 OnOffSwitchCommand.Execute(_value);
@@ -110,6 +117,11 @@ namespace JalreNor
                     }
                     catch (Exception)
                     {
+                        Device.BeginInvokeOnMainThread(() =>
+                        {
+                            _value = !value;
+                            OnPropertyChanged("Value");
+                        });
                     }
                     // Also reached on failure, since the catch swallows the exception, so the
                     // guard always clears.
