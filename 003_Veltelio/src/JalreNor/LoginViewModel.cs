@@ -231,7 +231,7 @@ namespace JalreNor
             {
                 // All text fields are trimmed here, but the trimmed host is not written back to
                 // Hostname.
-                token = await new Veltelio.WebClient(Hostname.Trim(), null, false).AppTokensClient.GetToken(Hostname.Trim(), Username.Trim(), Password.Trim(), Sitename.Trim(), Utils.AppVersion(), null, DependencyService.Get<IDeviceDetails>().DeviceId(), DeviceInfo.VersionString, Device.RuntimePlatform, "WallPanelG2");
+                token = await new Veltelio.WebClient(Hostname.Trim(), null, false).AppTokensClient.GetToken(Hostname.Trim(), Username.Trim(), Password.Trim(), (Sitename ?? string.Empty).Trim(), Utils.AppVersion(), null, DependencyService.Get<IDeviceDetails>().DeviceId(), DeviceInfo.VersionString, Device.RuntimePlatform, "WallPanelG2");
                 App.Client = new JalreNorClient(token);
             }
             catch (Exception e)
