@@ -221,6 +221,12 @@ namespace JalreNor
             // returns early.
             _isDiscoveryBusy = true;
 
+            // Each round offers only the servers reported during that round.
+            lock (SetupSyncRoot)
+            {
+                _webServersList.Clear();
+            }
+
             BackLog.AddBackLogInfo("DiscoveryCompletion Execute");
 
             Task.Run(async () =>
