@@ -50,11 +50,11 @@ namespace Veltelio
 			tokenRequest.DeviceType = dt;
 			tokenRequest.ClientType = forcedClientType ?? "Veltelio";
 			tokenRequest.ClientVersion = appVersion;
-			// These assignments overwrite the defaults set above, so DeviceType, DeviceOsVersion
-			// and DeviceId end up null unless the forced values are passed.
-			tokenRequest.DeviceType = forcedDeviceType;
-			tokenRequest.DeviceOsVersion = forcedVersionString;
-			tokenRequest.DeviceId = forcedDeviceId;
+			// These assignments replace the defaults set above only when the forced values are
+			// passed; otherwise DeviceType, DeviceOsVersion and DeviceId keep those defaults.
+			tokenRequest.DeviceType = forcedDeviceType ?? tokenRequest.DeviceType;
+			tokenRequest.DeviceOsVersion = forcedVersionString ?? tokenRequest.DeviceOsVersion;
+			tokenRequest.DeviceId = forcedDeviceId ?? tokenRequest.DeviceId;
 			// DeviceName prefers COMPUTERNAME, then HOSTNAME, and falls back to the machine name.
 			tokenRequest.DeviceName = Environment.GetEnvironmentVariable("COMPUTERNAME") ?? Environment.GetEnvironmentVariable("HOSTNAME") ?? Environment.MachineName;
 			try
