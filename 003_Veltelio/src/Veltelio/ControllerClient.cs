@@ -1400,12 +1400,12 @@ namespace Veltelio
             {
                 // The six replacements run on the whole collected text just before it is
                 // announced.
-                HueResponse.Replace("Ã¸", "ø");
-                HueResponse.Replace("Ã˜", "Ø");
-                HueResponse.Replace("Ã…", "Å");
-                HueResponse.Replace("Ã¥", "å");
-                HueResponse.Replace("Ã†", "Æ");
-                HueResponse.Replace("Ã¦", "æ");
+                HueResponse?.Replace("Ã¸", "ø");
+                HueResponse?.Replace("Ã˜", "Ø");
+                HueResponse?.Replace("Ã…", "Å");
+                HueResponse?.Replace("Ã¥", "å");
+                HueResponse?.Replace("Ã†", "Æ");
+                HueResponse?.Replace("Ã¦", "æ");
                 // Raised as a new Command message "HueResponse <text>" with an empty header. The
                 // buffer is not cleared here, only when the next start block arrives.
                 OnHueResponseAnnouncement(new ControllerMessage((byte)ControllerMessage.ControllerMessageType.Command,
@@ -1713,6 +1713,7 @@ namespace Veltelio
             catch (Exception e)
             {
                 ControllerLogger?.LogError(e.ToString());
+                throw;
             }
             finally
             {
@@ -1770,7 +1771,7 @@ namespace Veltelio
                     StartPinging();
 
                     // The stream is captured now, after any TLS wrap. This reader keeps using it
-                    // even if a reconnect later replaces _stream, and ends when a read or parse
+                    // even if a reconnect later replaces _stream, and ends when a read
                     // throws.
                     var stream = _stream;
                     AsyncHelper.RunBackgroundTask(async () =>
@@ -1790,24 +1791,32 @@ namespace Veltelio
                                     // header.
                                     using (new DisposableOperationId(message.Header.OperationId))
                                     {
-                                        OnDebugMessageFromClient(message, ClientHash);
+                                        try
+                                        {
+                                            OnDebugMessageFromClient(message, ClientHash);
 
-                                        // A supplied parser replaces the built-in
-                                        // ParseMessageAsync entirely.
-                                        if (_messageParser != null)
-                                        {
-                                            await _messageParser.ParseMessageAsync(this, message,
-                                                string.Empty, -2);
+                                            // A supplied parser replaces the built-in
+                                            // ParseMessageAsync entirely.
+                                            if (_messageParser != null)
+                                            {
+                                                await _messageParser.ParseMessageAsync(this, message,
+                                                    string.Empty, -2);
+                                            }
+                                            else
+                                            {
+                                                await ParseMessageAsync(message);
+                                            }
                                         }
-                                        else
+                                        catch (Exception handlerException)
                                         {
-                                            await ParseMessageAsync(message);
+                                            ControllerLogger?.LogError("ControllerClient ParseMessageAsync -------- " +
+                                                                       handlerException.Message);
                                         }
                                     }
                                 }
                                 catch (IOException ioe)
                                 {
-                                    // Any error ends this reader. A new one starts only with the
+                                    // A read error ends this reader. A new one starts only with the
                                     // next Connected.
                                     ControllerLogger?.LogDebug("ControllerClient ReadMessageAsync -------- " +
                                                                ioe.Message);
