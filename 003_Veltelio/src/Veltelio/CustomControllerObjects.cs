@@ -153,28 +153,34 @@ namespace Veltelio {
         }
 
         /// <summary>
-        /// Any failure, including a null action, is swallowed, so the caller cannot tell whether
-        /// the setting was sent. The first argument picks the scene: Comfort 0, Saving 1, anything
+        /// Any failure, including a null action, is passed on to the caller. The first argument
+        /// picks the scene: Comfort 0, Saving 1, anything
         /// else -1.
         /// </summary>
         public async Task SetHpTempScActionAsync(HeatingPumpSettingsSceneType type, Double temperature) {
             try {
                 await SetHpTempScAction.InvokeAsync(GetRawValueFromHeatingPumpSettingsSceneType(type), temperature).ConfigureAwait(false);
-            } catch { }
+            } catch {
+                throw;
+            }
         }
 
         public async Task SetHpFanScActionAsync(HeatingPumpSettingsSceneType type, Int32 fanType) {
             try {
                 await SetHpFanScAction.InvokeAsync(GetRawValueFromHeatingPumpSettingsSceneType(type), fanType).ConfigureAwait(false);
             }
-            catch { }
+            catch {
+                throw;
+            }
         }
 
         public async Task SetHpCoolHeatScActionAsync(HeatingPumpSettingsSceneType type, Int32 coolHeatType) {
             try {
                 await SetHpCoolHeatScAction.InvokeAsync(GetRawValueFromHeatingPumpSettingsSceneType(type), coolHeatType).ConfigureAwait(false);
             }
-            catch { }
+            catch {
+                throw;
+            }
         }
 
         internal static Int32 GetRawValueFromHeatingPumpSettingsSceneType(HeatingPumpSettingsSceneType type) {
