@@ -89,10 +89,19 @@ namespace Veltelio
 
             // The local level is updated before the controller write, so the view shows the new
             // scene level at once.
-            Scenes.Values[state] = newValue;
-            // This call is not awaited, so the method returns true before the write completes and
-            // any failure is not reported here.
-            Scenes.SetMemoryAction.InvokeAsync(state, Scenes.Values[state]);
+            var values = Scenes.Values;
+            var oldValue = values[state];
+            values[state] = newValue;
+            // This call is not awaited, so the method returns true before the write completes; on
+            // failure the earlier local level is restored.
+            Scenes.SetMemoryAction.InvokeAsync(state, values[state]).ContinueWith(t =>
+            {
+                var error = t.Exception;
+                if (Equals(values[state], newValue))
+                {
+                    values[state] = oldValue;
+                }
+            }, TaskContinuationOptions.OnlyOnFaulted);
             return true;
         }
 
