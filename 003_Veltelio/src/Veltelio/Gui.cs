@@ -13,11 +13,12 @@ namespace Veltelio
     public class Gui
 	{
 		/// <summary>
-		/// The type argument is not stored, so Type keeps its default until it is set.
+		/// When the type argument is null, Type keeps its default until it is set.
 		/// </summary>
 		public Gui(Guid id, GuiType? type, string name, Project project, int? version, DateTime? uploadTimeLocal, int groupId, int? width, int? height)
 		{
 			Id = id;
+			Type = type.GetValueOrDefault();
 			Name = name;
 			Project = project;
 			Version = version;
