@@ -60,7 +60,7 @@ namespace Veltelio
 
             // Values is indexed by hour 0 to 23. A missing hour, a non-positive value or a
             // non-double value shows "--".
-            if (Values.Length > CurrentHour.Hours)
+            if (Values?.Length > CurrentHour.Hours)
             {
                 if (TariffValue(CurrentHour.Hours).HasValue)
                 {
