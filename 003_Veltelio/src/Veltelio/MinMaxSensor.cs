@@ -26,9 +26,11 @@ namespace Veltelio
 
 		public override void SetObjectRepository(IObjects client)
 		{
-			// All three actions must be non-null here, or this throws a NullReferenceException;
-			// the other methods do check ActivateAction for null.
-			SetMinValueAction.Client = SetMaxValueAction.Client = ActivateAction.Client = client;
+			// The min and max actions must be non-null here, or this throws a NullReferenceException;
+			// ActivateAction is optional, as in the other methods.
+			SetMinValueAction.Client = SetMaxValueAction.Client = client;
+			if (ActivateAction != null)
+				ActivateAction.Client = client;
 		}
 
 		public double? IsEnabled
