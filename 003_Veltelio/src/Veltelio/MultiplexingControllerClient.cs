@@ -287,7 +287,7 @@ namespace Veltelio
                 // Any other announcement keeps ConnectedLocal while the local controller is
                 // connected, and IsAhcDisconnected is left unchanged. Otherwise it marks the
                 // controller as disconnected and the state as NotConnected.
-                if (sender1?.PrimaryControllerClient.Value.ConnectionState ==
+                if (sender1?.PrimaryControllerClient?.Value?.ConnectionState ==
                     ControllerClient.ControllerClientConnectionState.Connected)
                     ConnectionLastState = MultiplexingClientConnectionState.ConnectedLocal;
                 else
