@@ -92,7 +92,7 @@ namespace Veltelio
         {
             ControllersFirmwares = new List<ControllerFirmware>();
 
-            if (ProjectData.Global.Project?.ProjectControllers?.Count == 0)
+            if ((ProjectData.Global.Project?.ProjectControllers?.Count ?? 0) == 0)
             {
                 IsFirmwareUpdating = false;
                 return;
@@ -405,6 +405,7 @@ namespace Veltelio
 					await PollControllersForStatusUpdate();
 				}
 				catch(Exception ex) { 
+					IsAllControllersOk = false;
 					Console.WriteLine(ex.Message);
 				}
 
