@@ -310,7 +310,7 @@ namespace Veltelio
                                                         }
                                                         else if (controllerObject.Type == ControllerObjectType.MemoryString)
                                                         {
-                                                            var array = TryParseIt(myStr.Split(' ').Skip(6).ToArray());
+                                                            var array = myStr.Split(' ').Skip(6).ToArray();
                                                             // The tokens after the state are joined back with
                                                             // single spaces into one string, so a text
                                                             // containing spaces is stored whole.
