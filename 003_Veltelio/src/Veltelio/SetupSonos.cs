@@ -154,6 +154,7 @@ namespace Veltelio
             if (foundMediaIndex >= 0)
             {
                 media.RemoveAt(foundMediaIndex);
+                Players.FindAll(x => x.ZoneId == zoneId).ForEach(x => x.ZoneId = Guid.Empty);
             }
             else
             {
