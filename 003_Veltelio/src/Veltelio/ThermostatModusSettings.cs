@@ -101,9 +101,9 @@ namespace Veltelio
             }
             catch
             {
-                // An exception from this send is not rethrown, so execution continues to the
-                // activation check.
+                // An exception from this send is rethrown, so the activation check is skipped.
                 DataState &= ~ControllerObjectDataState.Changing;
+                throw;
             }
 
             if (ThermostatModus?.Status == ThermostatModusType.FrostProtection)
