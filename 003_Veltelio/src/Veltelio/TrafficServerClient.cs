@@ -630,8 +630,9 @@ namespace Veltelio
 			{
 				// When it fires, the timeout reports a connection problem with no retry delay.
 				_pingTimeout = new Timer(async state => await OnConnectionProblem(TimeSpan.Zero, new Exception("Ping Timeout!")));
-				PingReply += ResetPingTimer;
 			}
+			PingReply -= ResetPingTimer;
+			PingReply += ResetPingTimer;
 			// Arms the timeout as soon as the connection starts, before any ping has been
 			// answered.
 			ResetPingTimer(new TimeSpan(0));
