@@ -77,8 +77,10 @@ namespace Veltelio.Util
         public async Task<int> ReadAsync(byte[] buffer, int offset, int count, CancellationToken cancel)
         {
             // Linking to _cancel lets DisposeChildren abort a pending read.
-            var source = CancellationTokenSource.CreateLinkedTokenSource(_cancel.Token, cancel);
-            return await _stream.ReadAsync(buffer, offset, count, source.Token);
+            using (var source = CancellationTokenSource.CreateLinkedTokenSource(_cancel.Token, cancel))
+            {
+                return await _stream.ReadAsync(buffer, offset, count, source.Token);
+            }
         }
 
         public async Task DisposeAsync()
