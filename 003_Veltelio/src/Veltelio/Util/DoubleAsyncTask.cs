@@ -156,11 +156,16 @@ namespace Veltelio.Util
                             _waiters.Clear();
                         }
 
-                        await _task();
-
-                        foreach (var waiter in waiters)
+                        try
                         {
-                            waiter.TrySetResult(true); //can already be set by cancel
+                            await _task();
+                        }
+                        finally
+                        {
+                            foreach (var waiter in waiters)
+                            {
+                                waiter.TrySetResult(true); //can already be set by cancel
+                            }
                         }
                     }
                     catch (Exception e)
