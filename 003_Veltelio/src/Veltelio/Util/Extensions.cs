@@ -322,9 +322,9 @@ namespace Veltelio.Util
 
         public static string EscapeForCsv(this string str, char separator)
         {
-            // Quotes are escaped with a backslash, and the value is quoted only when it contains
+            // Quotes are escaped by doubling them, and the value is quoted only when it contains
             // the separator.
-            var escaped = str.Replace("\"", "\\\"");
+            var escaped = str.Replace("\"", "\"\"");
             return OrdContains(escaped, separator + "") ? '"' + escaped + '"' : escaped;
         }
 
