@@ -52,6 +52,7 @@ namespace Veltelio.Util
                 // Zero means the stream has ended; this is treated as the connection being gone.
                 if (_bytesRead <= 0)
                 {
+                    _bufferPosition = 0;
                     throw new System.IO.IOException("Bytes read less or equal to 0");
                 }
 
