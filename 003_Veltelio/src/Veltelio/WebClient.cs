@@ -1214,6 +1214,10 @@ namespace Veltelio
                 ExceptionCheck(e, OperationId, new Dictionary<string, string> { { "TokenId", token.Id.ToString() } });
                 throw;
             }
+            finally
+            {
+                _httpClient?.DefaultRequestHeaders.Remove("X-VerificationCode");
+            }
         }
 
         public async Task UpdateNameAsync(string name, Token token)
@@ -1538,6 +1542,7 @@ namespace Veltelio
         {
             // The code goes into the shared client's default headers, so it travels with the
             // update request that follows, next to the token set just before.
+            _httpClient.DefaultRequestHeaders.Remove("X-VerificationCode");
             _httpClient.DefaultRequestHeaders.Add("X-VerificationCode", code);
         }
 
