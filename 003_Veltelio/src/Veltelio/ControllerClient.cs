@@ -717,14 +717,13 @@ namespace Veltelio
                                                                     else if (controllerObject.Type == ControllerObjectType.MemoryString)
                                                                     {
                                                                         var tempString = messageValue.Split(' ').Skip(6).ToArray();
-                                                                        object[] data2 = TryParseIt(tempString);
 
-                                                                        // MemoryString joins the parsed words back into one
+                                                                        // MemoryString joins the words back into one
                                                                         // string, separated by single spaces.
                                                                         controllerObject.Set(name1, type1, isEnabled1, state1,
                                                                             controllerObject.DataState &
                                                                             ~ControllerObjectDataState.Invalidated,
-                                                                            string.Join(" ", data2));
+                                                                            string.Join(" ", tempString));
                                                                         goto HELP;
                                                                     }
                                                                     else if (type1 == ControllerObjectType.Text)
@@ -802,6 +801,10 @@ namespace Veltelio
                                                                         goto HELP;
                                                                     }
                                                                 }
+                                                            }
+                                                            else if (messageValue.Substring(przedzialDo + 1).TryParseInvariantInt(out num))
+                                                            {
+                                                                state1 = num;
                                                             }
                                                         }
                                                     }
@@ -1074,8 +1077,13 @@ namespace Veltelio
                                                             }
                                                             else
                                                             {
-                                                                // With the state field missing, the object is still
-                                                                // marked Received, just without values.
+                                                                // With no values after the state, or the state field
+                                                                // missing, the object is still marked Received, just
+                                                                // without values.
+                                                                if (messageValue.Substring(przedzialDo + 1).TryParseInvariantInt(out num))
+                                                                {
+                                                                    state1 = num;
+                                                                }
                                                                 controllerObject.Set(name1, type1, isEnabled1, state1,
                                                                     controllerObject.DataState &
                                                                     ~ControllerObjectDataState.Requested |

@@ -386,7 +386,11 @@ namespace Veltelio
                                                     else
                                                     {
                                                         // The state was missing or not an int, so no values
-                                                        // are read.
+                                                        // are read; a state that ends the line is still taken.
+                                                        if (pos2 == -1 && myStr.Substring(pos1 + 1).TryParseInvariantInt(out var lastState))
+                                                        {
+                                                            curState = lastState;
+                                                        }
                                                         controllerObject.Set(strFuncName, objectType, enabled, curState, controllerObject.DataState & ~ControllerObjectDataState.NeedManuallyGet);
                                                     }
                                                 }
@@ -635,6 +639,10 @@ namespace Veltelio
                                                     }
                                                     else
                                                     {
+                                                        if (myStr.Substring(pos1 + 1).TryParseInvariantInt(out var lastState))
+                                                        {
+                                                            curState = lastState;
+                                                        }
                                                         controllerObject.Set(strFuncName, objectType, enabled, curState, (controllerObject.DataState & ~ControllerObjectDataState.Received) | ControllerObjectDataState.Received);
                                                     }
                                                 }
