@@ -58,6 +58,8 @@ namespace JalreNor.Tests
             var alarm = room.OfType<Alarm>().Single(a => a.AlarmType == AlarmType.PatientSignalAlarmState);
             using var client = NewControllerClient();
             await SubscribeAsync(client, room.Concat(new ControllerObject[] { settings.ThermostatModus, dimmer.Scenes }));
+            // A failing handler costs its own update only; the link reads on.
+            light.Update += (s, e) => throw new InvalidOperationException();
 
             Assert.Equal(OnOffSwitchStatus.Off, light.Status);
             Assert.Equal(30.0, dimmer.Value);
