@@ -502,7 +502,7 @@ namespace Veltelio
 
                                             // Every object re-reads the same text starting at the
                                             // end of the id. That is why the index is reset to
-                                            // startIndex at HELP.
+                                            // startIndex at NextRsnObject.
                                             for (int z = 0; z < o1.Count(); z++)
                                             {
                                                 ControllerObject controllerObject = o1.ElementAt(z);
@@ -631,7 +631,7 @@ namespace Veltelio
                                                                                                 null);
                                                                                         }
 
-                                                                                        goto HELP;
+                                                                                        goto NextRsnObject;
                                                                                     case '"':
 
                                                                                         List<char> array2 = new List<char>();
@@ -666,7 +666,7 @@ namespace Veltelio
                                                                                             ~ControllerObjectDataState.Invalidated,
                                                                                             new string(array2.ToArray()));
 
-                                                                                        goto HELP;
+                                                                                        goto NextRsnObject;
                                                                                     default:
                                                                                         secondSpaceIndex++;
                                                                                         for (;
@@ -680,7 +680,7 @@ namespace Veltelio
                                                                                             controllerObject.DataState &
                                                                                             ~ControllerObjectDataState.Invalidated,
                                                                                             null);
-                                                                                        goto HELP;
+                                                                                        goto NextRsnObject;
                                                                                 }
                                                                             }
                                                                         }
@@ -701,7 +701,7 @@ namespace Veltelio
                                                                             controllerObject.DataState &
                                                                             ~ControllerObjectDataState.Invalidated,
                                                                             data2);
-                                                                        goto HELP;
+                                                                        goto NextRsnObject;
                                                                     }
                                                                     else if (controllerObject.Type == ControllerObjectType.Delay)
                                                                     {
@@ -712,7 +712,7 @@ namespace Veltelio
                                                                             controllerObject.DataState &
                                                                             ~ControllerObjectDataState.Invalidated,
                                                                             data2);
-                                                                        goto HELP;
+                                                                        goto NextRsnObject;
                                                                     }
                                                                     else if (controllerObject.Type == ControllerObjectType.MemoryString)
                                                                     {
@@ -724,7 +724,7 @@ namespace Veltelio
                                                                             controllerObject.DataState &
                                                                             ~ControllerObjectDataState.Invalidated,
                                                                             string.Join(" ", tempString));
-                                                                        goto HELP;
+                                                                        goto NextRsnObject;
                                                                     }
                                                                     else if (type1 == ControllerObjectType.Text)
                                                                     {
@@ -735,7 +735,7 @@ namespace Veltelio
                                                                             controllerObject.DataState &
                                                                             ~ControllerObjectDataState.Invalidated,
                                                                             data2);
-                                                                        goto HELP;
+                                                                        goto NextRsnObject;
                                                                     }
                                                                     else if (type1 == ControllerObjectType.Timer &&
                                                                              secondSpaceIndex + 2 < messageValue.Length &&
@@ -759,7 +759,7 @@ namespace Veltelio
                                                                             controllerObject.DataState &
                                                                             ~ControllerObjectDataState.Invalidated,
                                                                             new object[] { 7 }.Concat(tempString).ToArray());
-                                                                        goto HELP;
+                                                                        goto NextRsnObject;
                                                                     }
                                                                     else if (type1 == ControllerObjectType.Timer &&
                                                                              secondSpaceIndex + 2 < messageValue.Length &&
@@ -798,7 +798,7 @@ namespace Veltelio
                                                                             controllerObject.DataState &
                                                                             ~ControllerObjectDataState.Invalidated,
                                                                             data2);
-                                                                        goto HELP;
+                                                                        goto NextRsnObject;
                                                                     }
                                                                 }
                                                             }
@@ -817,14 +817,14 @@ namespace Veltelio
                                                 controllerObject.Set(name1, type1, isEnabled1, state1,
                                                     controllerObject.DataState & ~ControllerObjectDataState.Invalidated);
 
-                                            HELP:
+                                            NextRsnObject:
                                                 secondSpaceIndex = startIndex;
                                             }
                                         }
                                     }
                                 }
 
-                                goto PPPPP;
+                                goto RecordLatestUpdate;
                             }
                             case "SSN":
                             {
@@ -957,7 +957,7 @@ namespace Veltelio
                                                                             controllerObject.DataState &
                                                                             ~ControllerObjectDataState.Requested |
                                                                             ControllerObjectDataState.Received, data);
-                                                                        goto HELP1;
+                                                                        goto NextSsnObject;
                                                                     }
 
                                                                     // Each token adds one entry: a number, a quoted
@@ -1114,7 +1114,7 @@ namespace Veltelio
                                                         ControllerObjectDataState.Received);
                                                 }
 
-                                            HELP1:
+                                            NextSsnObject:
                                                 secondSpaceIndex = startIndex;
                                             }
                                         }
@@ -1230,7 +1230,7 @@ namespace Veltelio
 
                         }
 
-                        PPPPP:
+                        RecordLatestUpdate:
 
                         if (_isFuncUpdate && IsAllowLatestFuncUpdates)
                         {
