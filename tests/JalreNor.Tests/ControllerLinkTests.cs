@@ -14,7 +14,7 @@ using State = Veltelio.ControllerClient.ControllerClientConnectionState;
 
 namespace JalreNor.Tests
 {
-    /// <summary>The controller and traffic-server links (L1-L6, L11) against the Site.</summary>
+    /// <summary>The controller and traffic-server links against the Site.</summary>
     [Collection("Site")]
     public class ControllerLinkTests
     {

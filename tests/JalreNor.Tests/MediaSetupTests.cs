@@ -9,7 +9,7 @@ using State = Veltelio.ControllerClient.ControllerClientConnectionState;
 
 namespace JalreNor.Tests
 {
-    /// <summary>Sonos and Hue setup (L10) through the Site's controller and web API.</summary>
+    /// <summary>Sonos and Hue setup through the Site's controller and web API.</summary>
     [Collection("Site")]
     public class MediaSetupTests
     {

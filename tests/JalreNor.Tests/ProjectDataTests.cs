@@ -9,7 +9,7 @@ using Xunit;
 
 namespace JalreNor.Tests
 {
-    /// <summary>Project load and rehash (L7) against the Site.</summary>
+    /// <summary>Project load and rehash against the Site.</summary>
     [Collection("Site")]
     public class ProjectDataTests
     {

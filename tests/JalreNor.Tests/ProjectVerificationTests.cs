@@ -8,7 +8,7 @@ using Xunit;
 
 namespace JalreNor.Tests
 {
-    /// <summary>Firmware verification (L9) against the Site.</summary>
+    /// <summary>Firmware verification against the Site.</summary>
     [Collection("Site")]
     public class ProjectVerificationTests
     {

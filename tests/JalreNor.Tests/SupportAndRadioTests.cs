@@ -11,7 +11,7 @@ using Xunit;
 
 namespace JalreNor.Tests
 {
-    /// <summary>Support tickets and radio channels (L12), the services' settings aimed at the Site.</summary>
+    /// <summary>Support tickets and radio channels, the services' settings aimed at the Site.</summary>
     [Collection("Site")]
     public class SupportAndRadioTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace JalreNor.Tests
 {
-    /// <summary>The cloud API calls (L8) against the Site.</summary>
+    /// <summary>The cloud API calls against the Site.</summary>
     [Collection("Site")]
     public class WebApiTests
     {

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace JalreNor.Tests
 {
-    /// <summary>The cloud API calls beyond the app's own (L8), one test per resource, against the Site.</summary>
+    /// <summary>The cloud API calls beyond the app's own, one test per resource, against the Site.</summary>
     [Collection("Site")]
     public class WebClientTests
     {
