@@ -96,7 +96,6 @@ namespace Veltelio
             // failure the earlier local level is restored.
             Scenes.SetMemoryAction.InvokeAsync(state, values[state]).ContinueWith(t =>
             {
-                var error = t.Exception;
                 if (Equals(values[state], newValue))
                 {
                     values[state] = oldValue;
