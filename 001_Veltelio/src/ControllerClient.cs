@@ -33,12 +33,16 @@ namespace Veltelio
         private static readonly TimeSpan ReconnectDelay = TimeSpan.FromSeconds(1);
 
         /// <summary>
-        /// These three are static, so every client shares them; only one TryConnect at a time gives
-        /// a reliable result.
+        /// One TryConnect call's signal and outcome. Each call has its own, so clients connecting at
+        /// once, or a late callback from a timed-out attempt, never read another's result.
         /// </summary>
-        private static Exception _socketException;
-        private static bool _isSocketConnected = false;
-        private static readonly ManualResetEvent ThreadSynchObject = new ManualResetEvent(false);
+        private class ConnectAttempt
+        {
+            public TcpClient Client;
+            public Exception SocketException;
+            public bool IsSocketConnected = false;
+            public readonly ManualResetEvent ThreadSynchObject = new ManualResetEvent(false);
+        }
 
         /// <summary>
         /// Ports tried in turn; the array must not be empty, or the first connect attempt throws an
@@ -955,21 +959,20 @@ namespace Veltelio
         /// </summary>
         public static TcpClient TryConnect(string serverIp, int port, int timeoutMSec)
         {
-            ThreadSynchObject.Reset();
-            _socketException = null;
             TcpClient c = new TcpClient();
+            var attempt = new ConnectAttempt { Client = c };
             //Async Call 
-            c.BeginConnect(serverIp, port, new AsyncCallback(OnTcpConnected), c);
+            c.BeginConnect(serverIp, port, new AsyncCallback(OnTcpConnected), attempt);
             //Wait for signal 
-            if (ThreadSynchObject.WaitOne(timeoutMSec, false))
+            if (attempt.ThreadSynchObject.WaitOne(timeoutMSec, false))
             {
-                if (_isSocketConnected)
+                if (attempt.IsSocketConnected)
                 {
                     return c;
                 }
                 else
                 {
-                    throw _socketException != null ? _socketException : new TimeoutException("Socket TimeOut");
+                    throw attempt.SocketException != null ? attempt.SocketException : new TimeoutException("Socket TimeOut");
                 }
             }
             else
@@ -981,24 +984,24 @@ namespace Veltelio
 
         private static void OnTcpConnected(IAsyncResult asyncresult)
         {
-
+            var attempt = (ConnectAttempt)asyncresult.AsyncState;
             try
             {
                 // Set before EndConnect so a failed connect cannot leave an earlier true value.
-                _isSocketConnected = false;
-                TcpClient tcpclient = asyncresult.AsyncState as TcpClient;
+                attempt.IsSocketConnected = false;
+                TcpClient tcpclient = attempt.Client;
                 if (tcpclient.Client != null)
                 {
                     tcpclient.EndConnect(asyncresult);
-                    _isSocketConnected = true;
+                    attempt.IsSocketConnected = true;
                 }
             }
             catch (Exception ex)
             {
-                _isSocketConnected = false;
-                _socketException = ex;
+                attempt.IsSocketConnected = false;
+                attempt.SocketException = ex;
             }
-            ThreadSynchObject.Set();
+            attempt.ThreadSynchObject.Set();
         }
 
         /// <summary>

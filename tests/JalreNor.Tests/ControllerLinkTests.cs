@@ -259,5 +259,38 @@ namespace JalreNor.Tests
             Assert.Equal("1001", found.SerialNumber);
             Assert.True(found.IsMaster);
         }
+
+        [Fact]
+        public async Task LinksConnectingAtOnceEachGetTheirOwnOutcome()
+        {
+            var open = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            open.Start();
+            var closed = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            var ports = new[] { ((IPEndPoint)open.LocalEndpoint).Port, ((IPEndPoint)closed.LocalEndpoint).Port };
+            closed.Stop();
+            try
+            {
+                var outcomes = await Task.WhenAll(Enumerable.Range(0, 40).Select(i => Task.Run(() =>
+                {
+                    try
+                    {
+                        using (ControllerClient.TryConnect("127.0.0.1", ports[i % 2], 20000))
+                        {
+                            return i % 2 == 0;
+                        }
+                    }
+                    catch (System.Net.Sockets.SocketException)
+                    {
+                        return i % 2 == 1;
+                    }
+                })));
+                Assert.All(outcomes, Assert.True);
+            }
+            finally
+            {
+                open.Stop();
+            }
+        }
     }
 }

@@ -67,9 +67,18 @@ namespace Veltelio
         protected bool SendHeaders = false;
 
         public ConcurrentDictionary<int, FuncStruc> LatestFuncUpdates = new ConcurrentDictionary<int, FuncStruc>();
-        private static bool _isSocketConnected = false;
-        private static ManualResetEvent _threadSynchObject = new ManualResetEvent(false);
-        private static Exception _socketException;
+
+        /// <summary>
+        /// One TryConnect call's signal and outcome. Each call has its own, so links connecting at
+        /// once, or a late callback from a timed-out attempt, never read another's result.
+        /// </summary>
+        private class ConnectAttempt
+        {
+            public TcpClient Client;
+            public bool IsSocketConnected = false;
+            public readonly ManualResetEvent ThreadSynchObject = new ManualResetEvent(false);
+            public Exception SocketException;
+        }
 
         public ControllerClient(string host, int[] ports, Encoding encoding, bool useTls,
             IControllerLogger logger = null, IMessageParser messageParser = null)
@@ -2109,36 +2118,30 @@ namespace Veltelio
         }
 
         /// <summary>
-        /// Connects with a timeout in milliseconds by waiting on _threadSynchObject, which
-        /// OnTcpConnected sets. The outcome is passed back through the static fields
-        /// _isSocketConnected and _socketException.
+        /// Connects with a timeout in milliseconds by waiting on this call's ConnectAttempt, which
+        /// OnTcpConnected signals. The outcome is passed back through the same attempt.
         /// </summary>
         public static TcpClient TryConnect(string serverIp, int port, int timeoutMSec)
         {
-            // Reset before starting, so a signal left by an earlier call is not read as this
-            // call's result.
-            _threadSynchObject.Reset();
-
-            _socketException = null;
-
             TcpClient client = new TcpClient();
+            var attempt = new ConnectAttempt { Client = client };
 
             client.BeginConnect(serverIp, port,
-                new AsyncCallback(OnTcpConnected), client);
+                new AsyncCallback(OnTcpConnected), attempt);
 
             //wait for signal
-            if (_threadSynchObject.WaitOne(timeoutMSec, false))
+            if (attempt.ThreadSynchObject.WaitOne(timeoutMSec, false))
             {
                 //if connection is succesful
-                if (_isSocketConnected)
+                if (attempt.IsSocketConnected)
                 {
                     return client;
                 }
                 else
                 {
                     //if there was an exception
-                    if (_socketException != null)
-                        throw _socketException;
+                    if (attempt.SocketException != null)
+                        throw attempt.SocketException;
                     else//otherwise it's just a timeout
                         throw new TimeoutException("Socket TimeOut");
                 }
@@ -2158,26 +2161,27 @@ namespace Veltelio
         /// </summary>
         private static void OnTcpConnected(IAsyncResult asyncresult)
         {
+            var attempt = (ConnectAttempt)asyncresult.AsyncState;
             try
             {
-                _isSocketConnected = false;
+                attempt.IsSocketConnected = false;
 
-                TcpClient client = asyncresult.AsyncState as TcpClient;
+                TcpClient client = attempt.Client;
 
                 if (client.Client != null)
                 {
                     client.EndConnect(asyncresult);
-                    _isSocketConnected = true;
+                    attempt.IsSocketConnected = true;
                 }
             }
             catch (Exception exc)
             {
-                _isSocketConnected = false;
-                _socketException = exc;
+                attempt.IsSocketConnected = false;
+                attempt.SocketException = exc;
             }
             finally
             {
-                _threadSynchObject.Set();
+                attempt.ThreadSynchObject.Set();
             }
         }
 
