@@ -261,6 +261,22 @@ namespace JalreNor.Tests
         }
 
         [Fact]
+        public async Task ObjectsRegisteredAtOnceUnderOneIdAreAllKept()
+        {
+            var repository = new ControllerObjectsRepository(m => { });
+            var objects = Enumerable.Range(0, 2000).Select(i => new ControllerObject(20, "Light" + i)).ToList();
+
+            await Task.WhenAll(objects.Select(o => Task.Run(async () =>
+            {
+                await repository.RegisterAndSubscribeToObjectAsync(o);
+                repository.OnConnectionStateChanged(State.Disconnected);
+            })));
+
+            Assert.Equal(objects.Count, repository.Data[20].Count);
+            Assert.All(objects, o => Assert.True(o.DataState.HasFlag(ControllerObjectDataState.Disconnected)));
+        }
+
+        [Fact]
         public async Task LinksConnectingAtOnceEachGetTheirOwnOutcome()
         {
             var open = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);

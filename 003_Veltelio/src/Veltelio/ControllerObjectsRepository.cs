@@ -20,8 +20,8 @@ namespace Veltelio
         private readonly bool _isReadOnly;
 
         /// <summary>
-        /// Keyed by the id cast to int; the inner HashSet is not thread-safe even though the outer
-        /// dictionary is.
+        /// Keyed by the id cast to int. The inner HashSet is not thread-safe, so this class locks
+        /// each set while it changes or walks it.
         /// </summary>
         public readonly ConcurrentDictionary<int, HashSet<ControllerObject>> Data = new ConcurrentDictionary<int, HashSet<ControllerObject>>();
 
@@ -37,9 +37,15 @@ namespace Veltelio
             {
                 // On disconnect every object is flagged Disconnected and loses Changing, so a
                 // pending optimistic value stops showing.
-                foreach (var v in Data.SelectMany(v => v.Value))
+                foreach (var objects in Data.Values)
                 {
-                    v.DataState = (v.DataState | ControllerObjectDataState.Disconnected) & ~ControllerObjectDataState.Changing;
+                    lock (objects)
+                    {
+                        foreach (var v in objects)
+                        {
+                            v.DataState = (v.DataState | ControllerObjectDataState.Disconnected) & ~ControllerObjectDataState.Changing;
+                        }
+                    }
                 }
             }
         }
@@ -155,10 +161,13 @@ namespace Veltelio
             // GetOrAdd keeps one set per id even if two callers register at once.
             var objects = Data.GetOrAdd((int)id, f => new HashSet<ControllerObject>());
             // A duplicate object is not re-added, but a request is still written for it below.
-            if (!objects.Contains(obj))
+            lock (objects)
             {
-                obj.SetObjectRepository(this);
-                objects.Add(obj);
+                if (!objects.Contains(obj))
+                {
+                    obj.SetObjectRepository(this);
+                    objects.Add(obj);
+                }
             }
             if (isUseStatus)
             {
@@ -213,13 +222,16 @@ namespace Veltelio
 
                 var key = (int)o.Id;
                 var objects1 = Data.GetOrAdd(key, f => new HashSet<ControllerObject>());
-                if (objects1.Contains(o))
+                lock (objects1)
                 {
-                    continue;
-                }
+                    if (objects1.Contains(o))
+                    {
+                        continue;
+                    }
 
-                o.SetObjectRepository(this);
-                objects1.Add(o);
+                    o.SetObjectRepository(this);
+                    objects1.Add(o);
+                }
                 if (!groups.TryGetValue(key, out var v))
                 {
                     groups.Add(key, v = new HashSet<ControllerObject>());
@@ -261,10 +273,13 @@ namespace Veltelio
             foreach (var v in objects.GroupBy(o => (int)o.Id))
             {
                 var objects1 = Data.GetOrAdd(v.Key, f => new HashSet<ControllerObject>());
-                foreach (var o in v)
+                lock (objects1)
                 {
-                    objects1.Add(o);
-                    o.SetObjectRepository(this);
+                    foreach (var o in v)
+                    {
+                        objects1.Add(o);
+                        o.SetObjectRepository(this);
+                    }
                 }
             }
         }
