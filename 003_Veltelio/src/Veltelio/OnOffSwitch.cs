@@ -67,20 +67,37 @@ namespace Veltelio
             if (Scenes == null || Scenes.Values == null || Scenes.Values.Length != 4)
                 return false;
 
+            var oldValue = Scenes.Values[state];
             switch (newValue)
             {
                 case OnOffSwitchStatus.On:
-                    // The local copy is updated before the send, and the send is not awaited. A
-                    // failed send is therefore not reported, and the local value stays changed.
+                    // The local copy is updated before the send, and the send is not awaited, so
+                    // true is returned before the write completes.
                     Scenes.Values[state] = 1;
-                    Scenes.SetMemoryAction.InvokeAsync(state, Scenes.Values[state]).ConfigureAwait(false);
+                    SendValueForScene(state, oldValue);
                     return true;
                 case OnOffSwitchStatus.Off:
                     Scenes.Values[state] = 0;
-                    Scenes.SetMemoryAction.InvokeAsync(state, Scenes.Values[state]).ConfigureAwait(false);
+                    SendValueForScene(state, oldValue);
                     return true;
             }
             return false;
+        }
+
+        /// <summary>
+        /// On a failed send the earlier local value is restored, unless a newer one replaced it.
+        /// </summary>
+        private void SendValueForScene(int state, object oldValue)
+        {
+            var values = Scenes.Values;
+            var newValue = values[state];
+            Scenes.SetMemoryAction.InvokeAsync(state, newValue).ContinueWith(t =>
+            {
+                if (Equals(values[state], newValue))
+                {
+                    values[state] = oldValue;
+                }
+            }, TaskContinuationOptions.OnlyOnFaulted);
         }
 
         public async Task TurnOnAsync()
