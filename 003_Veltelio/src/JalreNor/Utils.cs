@@ -94,10 +94,10 @@ namespace JalreNor
         public static string AppShortVersion()
         {
             string version = AppVersion();
-            // This drops the last dot-separated segment, so "1.4.2" becomes "1.4". The version
-            // needs at least one dot; with none, LastIndexOf gives -1 and Substring throws.
+            // This drops the last dot-separated segment, so "1.4.2" becomes "1.4". A version
+            // with no dot, such as a plain build number, is returned as it is.
             int lastIndex = version.LastIndexOf(".");
-            return version.Substring(0, lastIndex);
+            return lastIndex < 0 ? version : version.Substring(0, lastIndex);
         }
 
         public static IEnumerable<Enum> GetFlags(Enum input)
