@@ -287,7 +287,8 @@ namespace JalreNor.Tests
             closed.Stop();
             try
             {
-                var outcomes = await Task.WhenAll(Enumerable.Range(0, 40).Select(i => Task.Run(() =>
+                // Each attempt blocks its own thread, so the pool stays free for the connect callbacks.
+                var outcomes = await Task.WhenAll(Enumerable.Range(0, 40).Select(i => Task.Factory.StartNew(() =>
                 {
                     try
                     {
@@ -300,7 +301,7 @@ namespace JalreNor.Tests
                     {
                         return i % 2 == 1;
                     }
-                })));
+                }, TaskCreationOptions.LongRunning)));
                 Assert.All(outcomes, Assert.True);
             }
             finally
