@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using JalreNor.Site;
@@ -279,15 +280,15 @@ namespace JalreNor.Tests
         [Fact]
         public async Task LinksConnectingAtOnceEachGetTheirOwnOutcome()
         {
-            var open = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            var open = new TcpListener(IPAddress.Loopback, 0);
             open.Start();
-            var closed = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            var closed = new TcpListener(IPAddress.Loopback, 0);
             closed.Start();
             var ports = new[] { ((IPEndPoint)open.LocalEndpoint).Port, ((IPEndPoint)closed.LocalEndpoint).Port };
             closed.Stop();
             try
             {
-                // Each attempt blocks its own thread, so the pool stays free for the connect callbacks.
+                // Each attempt blocks a thread of its own, leaving the pool to the connect callbacks.
                 var outcomes = await Task.WhenAll(Enumerable.Range(0, 40).Select(i => Task.Factory.StartNew(() =>
                 {
                     try
@@ -297,7 +298,7 @@ namespace JalreNor.Tests
                             return i % 2 == 0;
                         }
                     }
-                    catch (System.Net.Sockets.SocketException)
+                    catch (SocketException)
                     {
                         return i % 2 == 1;
                     }
